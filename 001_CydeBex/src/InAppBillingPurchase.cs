@@ -1,0 +1,18 @@
+using System;
+
+namespace CydeBex
+{
+    /// <summary>
+    /// Plain record of one completed purchase.
+    /// </summary>
+    public class InAppBillingPurchase
+    {
+        public InAppBillingPurchase() { }
+
+        public string Id { set; get; }
+
+        public DateTime TransactionDateUtc { set; get; }
+
+        public string ProductId { set; get; }
+    }
+}

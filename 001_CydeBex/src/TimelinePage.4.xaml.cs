@@ -1,0 +1,14 @@
+using Microsoft.AppCenter.Analytics;
+using PoolMath;
+using System;
+using System.Runtime.CompilerServices;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace CydeBex
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class TimelinePage : ContentPage, IDisposable
+    {
+    }
+}

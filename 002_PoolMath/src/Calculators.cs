@@ -1,0 +1,18 @@
+namespace PoolMath
+{
+    /// <summary>
+    /// Underlying numbers follow member order, so reordering changes them.
+    /// </summary>
+    public enum CalciumHardnessType
+    {
+        CalciumChloride,
+        CalciumChlorideDihydrate
+    }
+
+    public enum BoratesType
+    {
+        Borax,
+        BoricAcid,
+        TetraboratePentahydrate,
+    }
+}
