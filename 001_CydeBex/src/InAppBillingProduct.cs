@@ -19,5 +19,7 @@ namespace CydeBex
         /// Price, might be locale aware
         /// </summary>
         public string LocalizedPrice { set; get; }
+
+        public string CurrencyCode { set; get; }
     }
 }

@@ -14,5 +14,11 @@ namespace CydeBex
         public DateTime TransactionDateUtc { set; get; }
 
         public string ProductId { set; get; }
+
+        public Plugin.InAppBilling.PurchaseState State { set; get; }
+
+        public string PurchaseToken { set; get; }
+
+        public bool IsAcknowledged { set; get; }
     }
 }

@@ -662,7 +662,7 @@ namespace PoolMath
             if (fromCH < toCH)
             {
                 double of;
-                if (chType == CalciumHardnessType.Dihydrate)
+                if (chType == CalciumHardnessType.CalciumChlorideDihydrate)
                 {
                     of = (toCH - fromCH) * GetGallons(volume, volumeInUnit) / 6754.11;
                     result.Volume = LocalizeVolumeOunces(of * 0.7988, toUnit);

@@ -14,5 +14,9 @@ namespace PoolMath
         Borax,
         BoricAcid,
         TetraboratePentahydrate,
+
+        // Aliases for the two products that need acid to offset the pH rise
+        Liquid = Borax,
+        Two = TetraboratePentahydrate
     }
 }

@@ -1278,7 +1278,9 @@ namespace PoolMath
         {
             Either,
             Liquid,
-            Solid
+            Solid,
+
+            Dry = Solid
         }
 
         /// <summary>

@@ -11,7 +11,7 @@ namespace PoolMath
         /// nearest 10, above 1000 to 100 and above 10000 to 1000, for example 1234 -&gt; 1200 -&gt;
         /// "1.2 kg".
         /// </summary>
-        public static string FriendlyWeight(double oz, Units units, string format = "0.0")
+        public static string FriendlyWeight(this double oz, Units units, string format = "0.0")
         {
             string result;
 
@@ -64,7 +64,7 @@ namespace PoolMath
         /// The metric branch treats the input as milliliters. Imperial uses 160 fl oz per gallon
         /// and US uses 128.
         /// </summary>
-        public static string FriendlyVolume(double oz, Units units)
+        public static string FriendlyVolume(this double oz, Units units)
         {
             double ozpg;
             double min;

@@ -68,6 +68,7 @@ namespace PoolMath
                         addToken(currentToken);
                         currentToken = null;
                     }
+                    continue;
                 }
                 else if (curr == '"')
                 {

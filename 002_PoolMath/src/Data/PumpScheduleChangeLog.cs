@@ -27,5 +27,9 @@ namespace PoolMath.Data
         /// </summary>
         [JsonProperty("dailySchedule")]
         public PumpDailySchedule DailySchedule { get; set; } = new PumpDailySchedule();
+
+        [JsonIgnore]
+        public override string[] DirtyStateTrackableProperties =>
+            new[] { nameof(LogTimestamp), nameof(IsOverride), nameof(OverrideSegment), nameof(DailySchedule) };
     }
 }
