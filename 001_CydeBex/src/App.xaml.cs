@@ -7,12 +7,12 @@ using Microsoft.AppCenter;
 using Microsoft.AppCenter.Analytics;
 using Microsoft.AppCenter.Crashes;
 using PoolMath.Data;
-using CydeBex.Data;
 using CydeBex.Services;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
+[assembly: XamlCompilation(XamlCompilationOptions.Compile)]
 namespace CydeBex
 {
     // Learn more about making custom code visible in the Xamarin.Forms previewer
@@ -115,6 +115,9 @@ namespace CydeBex
 
         public App()
         {
+            // Start loading AppSettings
+            AppSettings.Init();
+
             // SwitchTheme only queues its work on the main thread, so the theme is applied after
             // this constructor returns, not before InitializeComponent.
             SwitchTheme();
@@ -361,7 +364,7 @@ namespace CydeBex
             }
         }
 
-        public async Task NavigateToModal(Page page, bool animated, string colorResourceKey = null, bool popToRootFirst = false)
+        public async Task NavigateToModal(Page page, bool animated = true, string colorResourceKey = null, bool popToRootFirst = false)
         {
             if (popToRootFirst)
             {
@@ -372,7 +375,7 @@ namespace CydeBex
             await Navigation.PushModalAsync(barColorNavigationPage, animated);
         }
                 
-        public Task NavigateTo(Page page, bool animated, bool modal = false, string colorResourceKey = null)
+        public Task NavigateTo(Page page, bool animated = true, bool modal = false, string colorResourceKey = null)
         {
             // Modals don't work on UWP?  ... hopefully is not a regression.
             if (Device.Idiom == TargetIdiom.Desktop)
@@ -686,8 +689,13 @@ namespace CydeBex
         
         protected override void OnStart()
         {
-            
+            base.OnStart();
+
+            EventService.Log("Main Start");
+
             // Handle when your app starts
+            AppCenter
+                .Start("APPCENTER_APP_SECRET", typeof(Microsoft.AppCenter.Analytics.Analytics), typeof(Microsoft.AppCenter.Crashes.Crashes));
         }
 
         protected override void OnResume()

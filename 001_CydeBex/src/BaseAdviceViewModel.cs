@@ -153,7 +153,7 @@ namespace CydeBex
         /// </summary>
         public bool Raise => CurrentValue.GetValueOrDefault() < Target();
         public bool Lower => CurrentValue.GetValueOrDefault() > Target();
-        public bool NoChange => Util.NearlyEqual(CurrentValue.GetValueOrDefault(), Target(), 0.00001);
+        public bool NoChange => CurrentValue.GetValueOrDefault().IsNearlyEqual(Target(), 0.00001);
         public ICommand CancelCommand { get; private set; }
         public bool PoolWasChanged { get; protected set; }
         public long PoolVolume

@@ -49,8 +49,8 @@ namespace CydeBex
         {
             var addLogPage = new Pages.AddLogPage();
             await PopupNavigation.Instance.PushAsync(addLogPage, true);
-            // The popup reports the chosen menu label as a string; "Cancel" means the user backed
-            // out.
+            // The popup's menu items open the chosen log editor themselves; the popup reports
+            // "Cancel" once it has closed.
             var result = await addLogPage.PageClosedTask;
 
             if (result == "Cancel")

@@ -22,7 +22,7 @@ namespace CydeBex
         double val = 0;
         bool wasCmdLast = true;
 
-        public CalculatorPage(bool showSave)
+        public CalculatorPage(bool showSave = false)
         {
             ShowSave = showSave;
             InitializeComponent();

@@ -18,7 +18,7 @@ namespace CydeBex
         /// percent and pump hours are prefilled from saved preferences. Those values are saved back
         /// when the page closes.
         /// </summary>
-        public ChemicalLogPage(ChemicalLog log, bool fromShortcut = false, Action callback = null)
+        public ChemicalLogPage(ChemicalLog log = null, bool fromShortcut = false, Action callback = null)
         {
             cacheProvider = DependencyService.Get<ICacheProvider>();
             EventService.OpenPage<ChemicalLogPage>(string.IsNullOrEmpty(log?.Id));

@@ -5,7 +5,6 @@ using System.Linq;
 using System.Windows.Input;
 using PoolMath;
 using static PoolMath.ChemicalTypes;
-using CydeBex.Helpers;
 using Xamarin.Forms;
 namespace CydeBex
 {

@@ -138,7 +138,7 @@ namespace CydeBex
                 MeasurementUnits.AddRange(type.MeasurementUnits);
             if(type != null)
             {
-                var pref = SimplePreference.Get<string>($"CostLogUnitPrefs_{type.Id}", null);
+                var pref = SimplePreference.Get($"CostLogUnitPrefs_{type.Id}", (string)null);
                 if (!string.IsNullOrEmpty(pref))
                 {
                     SelectedMeasurementUnit = pref;

@@ -10,7 +10,7 @@ namespace CydeBex
     {
         private CostLogViewModel viewModel;
 
-        public CostLogPage(CostLog log, bool fromShortcut = false, Action callback = null)
+        public CostLogPage(CostLog log = null, bool fromShortcut = false, Action callback = null)
         {
             // A log with no Id is counted as a new entry when the page open is recorded.
             EventService.OpenPage<CostLogPage>(string.IsNullOrEmpty(log?.Id));

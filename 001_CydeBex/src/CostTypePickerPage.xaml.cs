@@ -1,7 +1,6 @@
 using System;
 using Xamarin.Forms;
 
-using CydeBex.Forms;
 
 using PoolMath.Data;
 

@@ -1,4 +1,3 @@
-using PoolMath.Core;
 using PoolMath.Data;
 using System;
 using Xamarin.Forms;

@@ -1,7 +1,6 @@
 using Humanizer;
 using PoolMath;
 using PoolMath.Data;
-using PoolMath.ReferenceData;
 using System;
 using System.Collections.Generic;
 using Xamarin.Forms;

@@ -272,7 +272,7 @@ namespace CydeBex
                 await AppSettings.Save(AppSettings.Instance);
         }
 
-        public Task SyncTimeline(bool populateFromCacheFirst, string poolId = null, Action<int> pageCallback = null)
+        public Task SyncTimeline(bool populateFromCacheFirst = false, string poolId = null, Action<int> pageCallback = null)
         {
             if (poolId == null)
                 poolId = CurrentPool?.Id;
@@ -325,7 +325,7 @@ namespace CydeBex
             });
         }
 
-        public Task SyncPools(bool populateFromCacheFirst, Action<int> pageCallback = null)
+        public Task SyncPools(bool populateFromCacheFirst = false, Action<int> pageCallback = null)
         {
             return LockSafe(() =>
             {

@@ -1,5 +1,4 @@
 using PoolMath;
-using PoolMath.Chemicals;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

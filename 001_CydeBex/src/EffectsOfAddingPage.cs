@@ -1,6 +1,5 @@
 using System.Linq;
 using PoolMath;
-using PoolMath.Chemicals;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Xamarin.Forms.PlatformConfiguration;
@@ -306,11 +305,8 @@ namespace CydeBex
             MainRepeater = new Repeater();
             MainRepeater.SetBinding(Repeater.ItemsSourceProperty, new Binding("Effects"));
 
-            var dataTemplate = new DataTemplate(() => {
-                var label = new Label();
-                label.SetBinding(Label.TextProperty, new Binding("."));
-                return label;
-            });
+            // Each effect row shows the effect's FormattedText.
+            var dataTemplate = CreateEffectTemplate();
 
             MainRepeater.SetValue(Repeater.ItemTemplateProperty, dataTemplate);
 

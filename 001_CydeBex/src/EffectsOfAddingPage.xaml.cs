@@ -1,4 +1,3 @@
-using PoolMathXF;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
@@ -9,6 +8,8 @@ namespace CydeBex
     public partial class EffectsOfAddingPage : ContentPage
     {
         EffectsOfAddingViewModel viewModel;
+        BindablePicker chemUnits;
+        Repeater MainRepeater;
         public EffectsOfAddingPage ()
 		{
 			InitializeComponent ();

@@ -25,6 +25,39 @@ namespace CydeBex
         private double? swgFc;
         private SwgCalculateFor selectedSwgCalculateFor;
         private EnumItem<UnitOfMeasurement> selectedUnitOfMeasurement;
+
+        /// <summary>
+        /// Starts from the current pool's volume and the first chemical, and recalculates the
+        /// effects whenever an input changes.
+        /// </summary>
+        public EffectsOfAddingViewModel()
+        {
+            chemicalAdditionTypes = ChemicalTypes.ChemicalAdditionTypes.Where(t => !t.Hidden).ToArray();
+            volumeUnits = ChemicalTypes.VolumeUnits;
+            CalculateFors = new SwgCalculateFor[]
+            {
+                new SwgCalculateFor { Name = "Free Chlorine", Value = SwgCalculateFor.FC },
+                new SwgCalculateFor { Name = "SWG Cell %", Value = SwgCalculateFor.PERCENT },
+                new SwgCalculateFor { Name = "Pump Hours", Value = SwgCalculateFor.TIME },
+            };
+            Effects = new ObservableRangeCollection<EffectViewModel>();
+            ChemicalUnits = new ObservableRangeCollection<EnumItem<UnitOfMeasurement>>();
+
+            var pool = DataClient.Instance?.CurrentPool;
+            PoolVolume = pool?.Volume ?? 10000;
+            PoolVolumeUnit = ChemicalTypes.GetVolumeUnits(pool?.PoolVolumeUnit ?? default(Units));
+            ReloadChemicalUnits();
+
+            PropertyChanged += Handle_PropertyChanged;
+        }
+
+        /// <summary>
+        /// The unit last chosen for the selected chemical.
+        /// </summary>
+        private bool MatchesPreferredUnit(EnumItem<UnitOfMeasurement> unit)
+        {
+            return SimplePreference.Get($"EffectsOfAddingUnitPrefs_{SelectedType.Value}", (string)null) == unit.Value.ToString();
+        }
         
         public SwgCalculateFor[] CalculateFors { get; set; }
 

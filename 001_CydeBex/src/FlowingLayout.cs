@@ -114,7 +114,7 @@ namespace CydeBex
 
                 // Each child gets its own measured size with no stretching, placed from the
                 // top-left of the layout.
-                Layout.LayoutChildIntoBoundingRegion(child, new Rectangle(new Point(currentLeft, currentTop), sizeRequest.Request));
+                Xamarin.Forms.Layout.LayoutChildIntoBoundingRegion(child, new Rectangle(new Point(currentLeft, currentTop), sizeRequest.Request));
 
                 currentLeft += sizeRequest.Request.Width;
             }

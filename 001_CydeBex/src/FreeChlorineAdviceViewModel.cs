@@ -49,7 +49,7 @@ namespace CydeBex
                 // Any unit setting other than Imperial is treated as Metric when filtering the jug
                 // sizes.
                 var unitType = Pool.Units == Units.Imperial ? Units.Imperial : Units.Metric;
-                return ChemicalTypes.BleachJugSizes.Where(i => i.Unit == unitType);
+                return ChemicalTypes.BleachJugSizes.Where(i => i.Unit == unitType).ToList();
             }
         }
 

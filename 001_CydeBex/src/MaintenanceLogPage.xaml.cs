@@ -8,7 +8,7 @@ namespace CydeBex
 	{
 		private MaintenanceLogViewModel viewModel;
 
-		public MaintenanceLogPage(MaintenanceLog log, bool fromShortcut = false, Action callback = null)
+		public MaintenanceLogPage(MaintenanceLog log = null, bool fromShortcut = false, Action callback = null)
 		{
 			// A null or unsaved log (no Id) is reported as opening a new entry.
 			EventService.OpenPage<MaintenanceLogPage>(string.IsNullOrEmpty(log?.Id));

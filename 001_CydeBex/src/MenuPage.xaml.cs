@@ -2,7 +2,6 @@ using System;
 
 using Xamarin.Forms;
 
-using PoolMathApp;
 using Plugin.InAppBilling;
 
 namespace CydeBex

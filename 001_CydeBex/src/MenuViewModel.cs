@@ -6,7 +6,6 @@ using System.Linq;
 using CydeBex.Pages;
 using System;
 using CydeBex.Services;
-using PoolMath.Core;
 using PoolMath.Data;
 
 namespace CydeBex

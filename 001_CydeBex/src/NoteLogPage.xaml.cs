@@ -5,7 +5,6 @@ using System;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
-using CydeBex.Resources;
 
 namespace CydeBex
 {
@@ -14,7 +13,7 @@ namespace CydeBex
   {
     NoteLogViewModel viewModel;
 
-    public NoteLogPage(NoteLog log, bool fromShortcut = false, Action callback = null)
+    public NoteLogPage(NoteLog log = null, bool fromShortcut = false, Action callback = null)
     {
       // Reports the page as opened for a new entry when the log is null or has no Id, otherwise as
       // an edit.

@@ -7,5 +7,6 @@ namespace CydeBex
     {
         public Xamarin.Forms.FormattedString Message { get; set; }
         public string IconGlyph { get; set; }
+        public Xamarin.Forms.Color IconColor { get; set; }
     }
 }

@@ -1,6 +1,5 @@
 using PoolMath;
 using System;
-using CydeBex.Util;
 using CydeBex.ViewModels;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
@@ -12,7 +11,7 @@ namespace CydeBex
         PoolViewModel viewModel;
         Units prevVolumeUnits;
 
-        public PoolPage(bool isAdding, bool firstPool = false)
+        public PoolPage(bool isAdding = false, bool firstPool = false)
         {
             EventService.OpenPage<PoolPage>(isAdding);
             if (Device.RuntimePlatform == Device.iOS)
@@ -96,6 +95,7 @@ namespace CydeBex
                 // Truncates toward zero, so small fractions are dropped on every conversion and
                 // converting back and forth can drift downward.
                 viewModel.Pool.Volume = (long)converted;
+                viewModel.NotifyPropertyChanged("Volume");
                 // Only advanced after a conversion, so a unit change made while volume is 0 leaves
                 // the old unit as the base for the next conversion.
                 prevVolumeUnits = viewModel.Pool.PoolVolumeUnit;

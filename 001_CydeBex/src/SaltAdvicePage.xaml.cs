@@ -1,7 +1,6 @@
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using PoolMath;
-using CydeBex.Model;
 using PoolMath.Data;
 
 namespace CydeBex

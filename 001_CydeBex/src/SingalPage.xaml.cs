@@ -11,7 +11,7 @@ namespace CydeBex
         /// The factory runs once per realized cell, so each row gets its own controls, converters
         /// looked up by key, and bindings against its entry.
         /// </summary>
-        DataTemplate LoadDataTemplate() =>
+        DataTemplate LoadChemicalLogTemplate() =>
             new DataTemplate(() =>
             {
                 var cell = new ViewCell();

@@ -3,7 +3,6 @@ namespace CydeBex
 	using Xamarin.Forms;
 	using Xamarin.Forms.Xaml;
 	
-	[XamlFilePath("Pages/SummaryPage.xaml")]
 	public partial class SummaryPage : Xamarin.Forms.ContentPage
 	{
 		global::Xamarin.Forms.StackLayout _summaryPageMainLayout;
@@ -35,7 +34,7 @@ namespace CydeBex
 		/// BindingContext, so the item type must expose Name, Display, HasLastLogDate and
 		/// LastLogDate.
 		/// </summary>
-		static DataTemplate CreateSummaryItemTemplate()
+		internal static DataTemplate CreateSummaryItemTemplate()
 		{
 			return new DataTemplate(() =>
 			{

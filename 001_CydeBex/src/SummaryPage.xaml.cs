@@ -4,7 +4,6 @@ using System.Threading.Tasks;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
-using PoolMathApp.Share.Utility;
 
 namespace CydeBex
 {

@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
+using PoolMath;
 using PoolMath.Data;
 using System.Threading.Tasks;
 
@@ -127,20 +128,27 @@ namespace CydeBex
                 // Only "testlog" entries whose timestamp lies within From..To inclusive are kept;
                 // with none, Refresh returns before touching charts, expenses or maintenance, so
                 // those keep whatever the previous refresh left.
-                List<TestLog> testLogs = pool.Logs?.Where(l => l.Type == "testlog").Where(IsInRange).Select(l => l as TestLog).ToList();
+                List<TestLog> testLogs = DataClient.Instance.GetLogs(pool.Id, From, To)?.Where(l => l.Type == "testlog").Where(IsInRange).Select(l => l as TestLog).ToList();
                 if (testLogs == null || testLogs.Count <= 0)
                 {
                     return;
                 }
 
-                List<ChemicalLog> chemLogs = pool.Logs?.Where(l => l.Type == "chemlog").Where(IsInRange).Select(l => l as ChemicalLog).ToList();
-                IEnumerable<ScheduleDayCalculation> scheduledDays = DataClient.Instance.ScheduleDays(pool.Schedule, From, To);
-                // The chart summaries receive the count of scheduled days between From and To, not
-                // the dated days themselves.
-                await DataClient.Instance.CreateChartsSummary(FcSummary, PhSummary, TaSummary, ChSummary, CyaSummary, SaltSummary, BorSummary, TempSummary, CsiSummary, testLogs, chemLogs, pool.Maximums, pool.Minimums, scheduledDays.Count());
+                List<ChemicalLog> chemLogs = DataClient.Instance.GetLogs(pool.Id, From, To)?.Where(l => l.Type == "chemlog").Where(IsInRange).Select(l => l as ChemicalLog).ToList();
+                IEnumerable<ScheduleDayCalculation> scheduledDays = DataClient.Instance.CalculateSchedules(From, To, pool);
+                // Only the free chlorine summary receives the scheduled days between From and To.
+                FcSummary = new FcTypeSummary(pool.Units, testLogs, chemLogs, scheduledDays, pool.SanitizerType == SanitizerType.SWG) { Name = "Free Chlorine", AccentColorResourceKey = "FreeChlorineAccentColor" };
+                PhSummary = new PhTypeSummary(pool.Units, testLogs, chemLogs) { Name = "pH", AccentColorResourceKey = "PhAccentColor" };
+                TaSummary = new TaTypeSummary(pool.Units, testLogs, chemLogs) { Name = "Total Alkalinity", AccentColorResourceKey = "TotalAlkalinityAccentColor" };
+                ChSummary = new ChTypeSummary(pool.Units, testLogs, chemLogs) { Name = "Calcium Hardness", AccentColorResourceKey = "CalciumHardnessAccentColor" };
+                CyaSummary = new CyaTypeSummary(pool.Units, testLogs, chemLogs) { Name = "CYA", AccentColorResourceKey = "CyaAccentColor" };
+                SaltSummary = new SaltTypeSummary(pool.Units, testLogs, chemLogs) { Name = "Salt", AccentColorResourceKey = "SaltAccentColor" };
+                BorSummary = new BorTypeSummary(pool.Units, testLogs, chemLogs) { Name = "Borates", AccentColorResourceKey = "BoratesAccentColor" };
+                TempSummary = new TempTypeSummary(pool.Units, testLogs, chemLogs) { Name = "Water Temperature", AccentColorResourceKey = "WaterTempAccentColor" };
+                CsiSummary = new CSITypeSummary(pool.Units, testLogs, chemLogs) { Name = "CSI", AccentColorResourceKey = "CsiAccentColor" };
                 Expenses.Clear();
                 TotalExpenses = 0;
-                List<CostLog> costLogs = pool.Logs?.Where(l => l.Type == "costlog").Where(IsInRange).Select(e => e as CostLog).ToList();
+                List<CostLog> costLogs = DataClient.Instance.GetLogs(pool.Id, From, To)?.Where(l => l.Type == "costlog").Where(IsInRange).Select(e => e as CostLog).ToList();
                 // One entry per CostTypeId; missing costs count as zero. Example: costs 12.5 and
                 // null under one type give a total of 12.5, and that type's total is added once to
                 // TotalExpenses.
@@ -165,7 +173,7 @@ namespace CydeBex
                 // TotalExpenses read the new list and running total.
                 Expenses = Expenses.OrderByDescending(e => e.Total).ToList();
                 Maintenance.Clear();
-                List<MaintenanceLog> maintLogs = pool.Logs?.Where(l => l.Type == "maintlog").Where(IsInRange).Select(e => e as MaintenanceLog).ToList();
+                List<MaintenanceLog> maintLogs = DataClient.Instance.GetLogs(pool.Id, From, To)?.Where(l => l.Type == "maintlog").Where(IsInRange).Select(e => e as MaintenanceLog).ToList();
                 int timesVacuumed = maintLogs.Count(m => m.Vacuumed);
                 int timesBrushed = maintLogs.Count(m => m.Brushed);
                 int timesBackwashed = maintLogs.Count(m => m.Backwashed);
@@ -252,6 +260,9 @@ namespace CydeBex
                         LastLogDate = pressureDate
                     });
                 }
+
+                // Every property above was replaced without notice, so the page reads them all again.
+                NotifyPropertyChanged(string.Empty);
             }
         }
 

@@ -9,7 +9,7 @@ namespace CydeBex
     public partial class TestLogPage : ContentPage
     {
         /// <summary>
-        /// The entries are kept as fields so the text-changed handler can tell which one has focus.
+        /// The entries are kept as fields so the page can reach them after it is built.
         /// </summary>
         private HumbleEntry logFC;
         private HumbleEntry logCC;
@@ -21,9 +21,8 @@ namespace CydeBex
         private HumbleEntry logBorates;
         private HumbleEntry logWaterTemp;
 
-        public TestLogPage()
+        public TestLogPage() : this(null)
         {
-            InitializeComponent();
         }
 
         private void InitializeComponent()
@@ -307,37 +306,10 @@ namespace CydeBex
             };
             // TwoWay writes each typed value back to the bound log property.
             entry.SetBinding(HumbleEntry.ValueProperty, new Binding(valuePath, BindingMode.TwoWay));
-            // Every entry shares one handler, which sorts out the source by focus.
+            // Every entry shares one handler.
             entry.TextChanged += Handle_TextChanged;
             entry.SetDynamicResource(VisualElement.StyleProperty, "entry");
             return entry;
-        }
-
-        void Handle_TextChanged(object sender, TextChangedEventArgs e)
-        {
-            // TextChanged can fire without a real change; skipping those avoids rebuilding the
-            // advice labels for nothing.
-            if (e.NewTextValue != e.OldTextValue)
-            {
-                // Only the focused field drives advice, so values pushed in through bindings while
-                // a field is unfocused leave the labels alone.
-                if (logCH.IsFocused)
-                {
-                    // When no number can be read, the hardness label is cleared to an empty
-                    // string.
-                    double? ch = Conversion.ConvertStringToDouble(logCH.HumbleText);
-                    (BindingContext as TestLogVM)?.UpdateLabels(ch is null ? "" : String.Format("({0} hardness)", Chemical.getHardness(ch.Value)));
-                }
-
-                if (logFC.IsFocused)
-                {
-                    (BindingContext as TestLogVM)?.UpdateLabels(
-                        "",
-                        (ChlorineTest)BindingContext == ChlorineTest.LSI
-                          ? (BindingContext as TestLogVM)?.GetAdviceString("Free chlorine", logFC.Text)
-                          : String.Format("({0})", Chemical.getChlorineAdvice(Conversion.ConvertStringToDouble(logFC.HumbleText))));
-                }
-            }
         }
     }
 }

@@ -1,19 +1,12 @@
-using CydeBex.Extensions;
 using System;
 using Xamarin.Forms;
 using PoolMath;
-using PoolMath.Extensions;
 using Humanizer;
 
 namespace CydeBex
 {
 	public partial class TimelinePage : ContentPage, IDisposable
 	{
-		public TimelinePage()
-		{
-			InitializeComponent();
-		}
-
 		/// <summary>
 		/// Page resources take precedence over application resources; returns null when neither
 		/// dictionary holds the key.

@@ -12,31 +12,9 @@ namespace CydeBex
         private TimelinePage timelinePage;
         private InfiniteListView listLogs;
 
-        public TimelinePage()
-        {
-            InitializeComponent();
-            timelinePage = this;
-        }
         protected override void OnAppearing()
         {
             base.OnAppearing();
-        }
-
-        /// <summary>
-        /// Clearing SelectedItem after pushing raises ItemSelected again with a null item; the
-        /// early return ignores that event so no second page opens, and the same row can be tapped
-        /// again.
-        /// </summary>
-        public void ListLogs_ItemSelected(object sender, SelectedItemChangedEventArgs e)
-        {
-            if (e.SelectedItem == null)
-            {
-                return;
-            }
-            var log = e.SelectedItem as BaseLog;
-            Navigation.PushAsync(new DetailPage(log));
-
-            listLogs.SelectedItem = null;
         }
 
         /// <summary>
@@ -66,34 +44,22 @@ namespace CydeBex
             };
             Resources = resources;
 
-            var testLogLoader = new TestLogTemplateLoader { root = this };
-            var testLogTemplate = new DataTemplate(testLogLoader.LoadDataTemplate);
-            testLogLoader.parentValues = new object[] { testLogTemplate, resources, this };
+            var testLogTemplate = new DataTemplate(LoadTestLogTemplate);
             resources.Add("testLogTemplate", testLogTemplate);
 
-            var noteLogLoader = new NoteLogTemplateLoader { root = this };
-            var noteLogTemplate = new DataTemplate(noteLogLoader.LoadDataTemplate);
-            noteLogLoader.parentValues = new object[] { noteLogTemplate, resources, this };
+            var noteLogTemplate = LoadNoteLogTemplate();
             resources.Add("noteLogTemplate", noteLogTemplate);
 
-            var pumpScheduleLogLoader = new PumpScheduleLogTemplateLoader { root = this };
-            var pumpScheduleLogTemplate = new DataTemplate(pumpScheduleLogLoader.LoadDataTemplate);
-            pumpScheduleLogLoader.parentValues = new object[] { pumpScheduleLogTemplate, resources, this };
+            var pumpScheduleLogTemplate = new DataTemplate(CreatePumpScheduleChangeLogCell);
             resources.Add("pumpScheduleLogTemplate", pumpScheduleLogTemplate);
 
-            var chemicalLogLoader = new ChemicalLogTemplateLoader { root = this };
-            var chemicalLogTemplate = new DataTemplate(chemicalLogLoader.LoadDataTemplate);
-            chemicalLogLoader.parentValues = new object[] { chemicalLogTemplate, resources, this };
+            var chemicalLogTemplate = LoadChemicalLogTemplate();
             resources.Add("chemicalLogTemplate", chemicalLogTemplate);
 
-            var maintenanceLogLoader = new MaintenanceLogTemplateLoader { root = this };
-            var maintenanceLogTemplate = new DataTemplate(maintenanceLogLoader.LoadDataTemplate);
-            maintenanceLogLoader.parentValues = new object[] { maintenanceLogTemplate, resources, this };
+            var maintenanceLogTemplate = new DataTemplate(LoadMaintenanceLogTemplate);
             resources.Add("maintenanceLogTemplate", maintenanceLogTemplate);
 
-            var costLogLoader = new CostLogTemplateLoader { root = this };
-            var costLogTemplate = new DataTemplate(costLogLoader.LoadDataTemplate);
-            costLogLoader.parentValues = new object[] { costLogTemplate, resources, this };
+            var costLogTemplate = CreateCostLogTemplate();
             resources.Add("costLogTemplate", costLogTemplate);
 
             var logTemplateSelector = new LogTemplateSelector
@@ -233,7 +199,7 @@ namespace CydeBex
             };
             listLogs.ItemSelected += ListLogs_ItemSelected;
             listLogs.SetBinding(ListView.ItemsSourceProperty, "Logs");
-            listLogs.SetBinding(InfiniteListView.LoadMoreCommandProperty, "LoadMore");
+            listLogs.SetBinding(InfiniteListView.LoadMoreCommandProperty, "LoadMoreCommand");
             Grid.SetRow(listLogs, 1);
             listLogs.SetBinding(ListView.IsRefreshingProperty, "Refreshing");
             listLogs.SetBinding(ListView.RefreshCommandProperty, "RefreshCommand");

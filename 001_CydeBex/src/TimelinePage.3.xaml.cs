@@ -7,16 +7,11 @@ namespace CydeBex
     [XamlCompilation (XamlCompilationOptions.Compile)]
     public partial class TimelinePage : ContentPage, IDisposable
     {
-        public TimelinePage ()
-        {
-            InitializeComponent ();
-        }
-
         /// <summary>
         /// Builds the cell for one timeline entry; each call returns a fresh cell, with bindings
         /// that resolve against the entry the list assigns to it.
         /// </summary>
-        internal object LoadDataTemplate ()
+        internal object LoadTestLogTemplate ()
         {
             var cell = new AutoViewCell ();
 

@@ -7,7 +7,6 @@ using Xamarin.Forms.Xaml;
 
 namespace CydeBex
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class TimelinePage : ContentPage, IDisposable
     {
     }

@@ -5,10 +5,10 @@ namespace CydeBex
     public partial class TimelinePage
     {
         /// <summary>
-        /// Builds the per-entry card template for ListViewTimeline; the factory runs once per cell
-        /// the list creates, so every view here is fresh for each cell.
+        /// Builds the per-entry card template for note logs; the factory runs once per cell the
+        /// list creates, so every view here is fresh for each cell.
         /// </summary>
-        private void LoadDataTemplate()
+        private DataTemplate LoadNoteLogTemplate()
         {
             // Card order top to bottom: time row, separator, icon and notes, separator, weather.
             var dataTemplate =
@@ -197,7 +197,7 @@ namespace CydeBex
                         return cell;
                     });
 
-            ListViewTimeline.ItemTemplate = dataTemplate;
+            return dataTemplate;
         }
     }
 }

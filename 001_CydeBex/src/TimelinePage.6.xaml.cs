@@ -1,8 +1,6 @@
 using System;
 using Xamarin.Forms;
 using PoolMath;
-using PoolMath.App.StdLib;
-using PoolMath.App;
 using Xamarin.Forms.Xaml;
 using Xamarin.Forms.Internals;
 
@@ -11,23 +9,11 @@ namespace CydeBex
     public partial class TimelinePage : ContentPage, IDisposable
     {
 
-        public TimelinePage()
-        {
-            InitializeComponent();
-
-            Shell.SetBackButtonBehavior(this, new BackButtonBehavior()
-            {
-                Command = new Command(async () => {
-                    await Navigation.PopAsync(); // cannot use standard back command because that adds navigation stacks
-                })
-            });
-        }
-
         /// <summary>
         /// Builds one timeline card. Every value comes from bindings, so a single cell can be
         /// reused for any log entry.
         /// </summary>
-        private AutoViewCell CreateTimelineLogCell()
+        private AutoViewCell CreatePumpScheduleChangeLogCell()
         {
             var cell = new AutoViewCell();
 
@@ -89,7 +75,7 @@ namespace CydeBex
             // missing, and the binding then passes the whole entry through unconverted.
             segments.SetBinding(BindableLayout.ItemsSourceProperty,
                 new Binding(".", converter: (IValueConverter)FindStaticResource("PumpScheduleChangeLogToSegmentsConverter")));
-            BindableLayout.SetItemTemplate(segments, new DataTemplate(CreatePumpScheduleSegmentView));
+            BindableLayout.SetItemTemplate(segments, CreatePumpScheduleSegmentTemplate());
             card.Children.Add(segments);
 
             var weatherSeparator = new BoxView();

@@ -4,13 +4,8 @@ using Xamarin.Forms.Xaml;
 
 namespace CydeBex
 {
-	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class TimelinePage : ContentPage, IDisposable
 	{
-		public TimelinePage ()
-		{
-		}
-
 		/// <summary>
 		/// Builds the row template for one pump schedule segment: a round icon in an auto-width
 		/// column, with the segment's formatted text filling the remaining width.
@@ -65,7 +60,7 @@ namespace CydeBex
 				};
 				// The binding path "." passes the whole segment to the converter. If the converter
 				// key is not found, the cast yields null and the binding has no converter.
-				label.SetBinding(Label.FormattedTextProperty, new Binding(".", converter: (IValueConverter)FindStaticResource("PumpScheduleSegmentToStringConverter")));
+				label.SetBinding(Label.FormattedTextProperty, new Binding(".", converter: (IValueConverter)FindSegmentStaticResource("PumpScheduleSegmentToStringConverter")));
 				Grid.SetRow(label, 0);
 				Grid.SetColumn(label, 1);
 				grid.Children.Add(label);
@@ -78,7 +73,7 @@ namespace CydeBex
 		/// Page resources win over application resources, and null comes back when neither holds
 		/// the key.
 		/// </summary>
-		private object FindStaticResource(string key)
+		private object FindSegmentStaticResource(string key)
 		{
 			object value;
 			if (Resources != null && Resources.TryGetValue(key, out value))

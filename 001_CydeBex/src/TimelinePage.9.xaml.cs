@@ -10,7 +10,7 @@ namespace CydeBex
         /// card per log entry, all bound against the entry object set as the cell's BindingContext.
         /// Called for each cell the list creates, so every call returns a fresh cell and view tree.
         /// </summary>
-        private object LoadDataTemplate()
+        private object LoadMaintenanceLogTemplate()
 	    {
             var cell = new AutoViewCell();
 

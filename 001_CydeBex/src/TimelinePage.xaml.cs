@@ -3,7 +3,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using PoolMath.Data;
 using Xamarin.Forms;
-using Xamarin.Forms.PlatformConfiguration.WindowsSpecific;
 using Xamarin.Forms.Xaml;
 
 namespace CydeBex
@@ -19,15 +18,23 @@ namespace CydeBex
             viewModel = new TimelineViewModel();
             BindingContext = viewModel;
 
-            // BindingContext is set before InitializeComponent so bindings declared in the XAML
-            // resolve against this view model as soon as they are created.
+            // BindingContext is set before InitializeComponent so bindings set while building the
+            // page resolve against this view model as soon as they are created.
             this.InitializeComponent();
+            timelinePage = this;
 
+            Shell.SetBackButtonBehavior(this, new BackButtonBehavior()
+            {
+                Command = new Command(async () => {
+                    await Navigation.PopAsync(); // cannot use standard back command because that adds navigation stacks
+                })
+            });
 
             if (Device.RuntimePlatform != Device.UWP)
             {
                 // Drops the first toolbar item on every platform except UWP, so that item only
-                // appears on UWP; this depends on that item being first in the XAML.
+                // appears on UWP; this depends on that item (New Log) being added first in
+                // InitializeComponent.
                 ToolbarItems.RemoveAt(0);
             }
 

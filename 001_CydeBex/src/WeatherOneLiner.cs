@@ -4,6 +4,7 @@ using PoolMath.Data;
 using System.Runtime.CompilerServices;
 
 using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
 
 
 

@@ -6,6 +6,7 @@ using Xamarin.Forms.Platform.Android;
 using Color = Android.Graphics.Color;
 using PoolMath;
 
+[assembly: ExportRenderer(typeof(CydeBex.BindablePicker), typeof(CydeBex.Droid.BindablePickerRendererAndroid))]
 namespace CydeBex.Droid
 {
     public class BindablePickerRendererAndroid : PickerRenderer {

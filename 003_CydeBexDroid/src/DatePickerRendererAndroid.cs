@@ -6,6 +6,7 @@ using Xamarin.Forms.Platform.Android;
 using Color = Android.Graphics.Color;
 using PoolMath;
 
+[assembly: ExportRenderer(typeof(DatePicker), typeof(CydeBex.Droid.DatePickerRendererAndroid))]
 namespace CydeBex.Droid {
     public class DatePickerRendererAndroid : DatePickerRenderer {
         public DatePickerRendererAndroid(Context context) : base(context) { }

@@ -2,6 +2,7 @@ using Xamarin.Essentials;
 using ERHUD = XHUD.HUD;
 using ERHUDType = XHUD.MaskType;
 
+[assembly: Xamarin.Forms.Dependency(typeof(CydeBex.Droid.HudService))]
 namespace CydeBex.Droid
 {
     public class HudService : IHudService

@@ -6,6 +6,7 @@ using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 using Color = Android.Graphics.Color;
 
+[assembly: ExportRenderer(typeof(CydeBex.HumbleEntry), typeof(CydeBex.Droid.HumbleEntryRendererAndroid))]
 namespace CydeBex.Droid {
     public class HumbleEntryRendererAndroid : EntryRenderer {
 

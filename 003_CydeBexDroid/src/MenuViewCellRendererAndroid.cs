@@ -6,6 +6,7 @@ using Xamarin.Forms;
 using Color = Android.Graphics.Color;
 using AndroidApp = Android.App.Application;
 
+[assembly: ExportRenderer(typeof(CydeBex.MenuViewCell), typeof(CydeBex.Droid.MenuViewCellRendererAndroid))]
 namespace CydeBex.Droid
 {
     public class MenuViewCellRendererAndroid : Xamarin.Forms.Platform.Android.ViewCellRenderer

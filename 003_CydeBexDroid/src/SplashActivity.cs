@@ -18,6 +18,7 @@ namespace CydeBex.Droid
 
             var intent = new Intent(this, typeof(MainActivity));
             if (this.Intent.Data != null) {
+                intent.SetAction(this.Intent.Action);
                 intent.SetData(this.Intent.Data);
             }
             StartActivity(intent);

@@ -7,6 +7,7 @@ using Color = Android.Graphics.Color;
 using PoolMath;
 using Android.Widget;
 
+[assembly: ExportRenderer(typeof(TimePicker), typeof(CydeBex.Droid.TimePickerRendererAndroid))]
 namespace CydeBex.Droid {
     public class TimePickerRendererAndroid : TimePickerRenderer {
         public TimePickerRendererAndroid(Context context) : base(context) { }

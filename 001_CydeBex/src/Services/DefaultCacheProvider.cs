@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Threading.Tasks;
 using Xamarin.Essentials;
+using PoolMath;
 
 namespace CydeBex.Services
 {

@@ -6,6 +6,8 @@ using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 using Color = Xamarin.Forms.Color;
 
+[assembly: ResolutionGroupName("CydeBex")]
+[assembly: ExportEffect(typeof(CydeBex.RoundTheCornersEffectAndroid), "RoundTheCornersEffect")]
 namespace CydeBex
 {
     public class RoundTheCornersEffectAndroid : PlatformEffect

@@ -7,6 +7,7 @@ using Android.Net;
 using System.Threading.Tasks;
 using Xamarin.Essentials;
 
+[assembly: Xamarin.Forms.Dependency(typeof(CydeBex.Droid.Services.ImportFileServiceAndroid))]
 namespace CydeBex.Droid.Services
 {
     public class ImportFileServiceAndroid : IFileImportService

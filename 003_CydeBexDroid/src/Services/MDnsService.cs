@@ -7,6 +7,7 @@ using Android.Net.Nsd;
 using Android.Net.Wifi;
 using CydeBex.Services;
 
+[assembly: Xamarin.Forms.Dependency(typeof(CydeBex.Droid.Services.MDnsService))]
 namespace CydeBex.Droid.Services
 {
     public class MDnsService : IMdnsService

@@ -1,0 +1,37 @@
+// The stand-in device's Essentials: the exceptions 001 catches around Geolocation and sign-in.
+using System;
+
+namespace Xamarin.Essentials
+{
+    public class FeatureNotSupportedException : NotSupportedException
+    {
+        public FeatureNotSupportedException()
+        {
+        }
+
+        public FeatureNotSupportedException(string message)
+            : base(message)
+        {
+        }
+    }
+
+    public class FeatureNotEnabledException : InvalidOperationException
+    {
+        public FeatureNotEnabledException()
+        {
+        }
+
+        public FeatureNotEnabledException(string message)
+            : base(message)
+        {
+        }
+    }
+
+    public class PermissionException : UnauthorizedAccessException
+    {
+        public PermissionException(string message)
+            : base(message)
+        {
+        }
+    }
+}
