@@ -4,6 +4,7 @@ using System.Threading.Tasks;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 
+[assembly: Dependency(typeof(CydeBex.DefaultExportFileService))]
 namespace CydeBex
 {
     public class DefaultExportFileService : IExportFileService

@@ -100,7 +100,7 @@ namespace CydeBex
         }
 
         /// <summary>
-        /// UpdateSubscription() with no days asks the backend for a year's subscription.
+        /// Reads the subscription the backend holds for this account; nothing is granted here.
         /// </summary>
         public ICommand SubscribeBackendCommand
         {
@@ -112,7 +112,7 @@ namespace CydeBex
                     {
                         try
                         {
-                            await DataClient.Instance.UpdateSubscription();
+                            await DataClient.Instance.SyncUser();
                         }
                         catch (Exception ex)
                         {

@@ -31,6 +31,8 @@ namespace CydeBex
         public SummaryPage ()
 		{
 			InitializeComponent();
+            // The expense rows come from SummaryPage.2's template: name and total.
+            BindableLayout.SetItemTemplate(expensesLayout, CreateSummaryTemplate());
             viewModel = new SummaryViewModel();
 			BindingContext = viewModel;
             // All preset buttons, so DeselectButtons can reset every one before a single button is

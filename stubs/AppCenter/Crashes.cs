@@ -17,7 +17,7 @@ namespace Microsoft.AppCenter.Crashes
         public static void TrackError(Exception exception)
         {
             var report = new ErrorReport(exception);
-            var text = exception == null ? "(null)" : exception.GetType().FullName + ": " + exception.Message;
+            var text = exception == null ? "(null)" : exception.ToString();
 
             try
             {

@@ -25,11 +25,11 @@ namespace Xamarin.Essentials
 
         public static Task InvokeOnMainThreadAsync(Action action)
         {
-            return InvokeOnMainThreadAsync<object>(() =>
+            return InvokeOnMainThreadAsync(new Func<object>(() =>
             {
                 action();
                 return null;
-            });
+            }));
         }
 
         public static Task<T> InvokeOnMainThreadAsync<T>(Func<T> func)

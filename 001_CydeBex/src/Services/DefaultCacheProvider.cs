@@ -4,6 +4,7 @@ using System.Threading.Tasks;
 using Xamarin.Essentials;
 using PoolMath;
 
+[assembly: Xamarin.Forms.Dependency(typeof(CydeBex.Services.DefaultCacheProvider))]
 namespace CydeBex.Services
 {
     /// <summary>

@@ -1,5 +1,6 @@
 using Xamarin.Essentials;
 
+[assembly: Xamarin.Forms.Dependency(typeof(CydeBex.Services.DefaultPreferenceProvider))]
 namespace CydeBex.Services
 {
     /// <summary>

@@ -3,6 +3,7 @@ using System.Threading.Tasks;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 
+[assembly: Dependency(typeof(CydeBex.Services.DefaultWebNavigationService))]
 namespace CydeBex.Services
 {
     public class DefaultWebNavigationService : IWebNavigationService
