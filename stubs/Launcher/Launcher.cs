@@ -155,7 +155,9 @@ namespace StandInLauncher
                 {
                     output.WriteLine("> " + line.Trim());
                 }
+                // A blank line ends each screen (screens have none), so a program can read them.
                 output.WriteLine(Do(line));
+                output.WriteLine();
                 output.Flush();
             }
         }

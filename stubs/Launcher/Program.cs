@@ -44,6 +44,8 @@ namespace StandInLauncher
             try
             {
                 screen.WriteLine(launcher.Start(options));
+                screen.WriteLine();
+                screen.Flush();
                 launcher.Run(Console.In, screen, Console.IsInputRedirected);
                 return 0;
             }
