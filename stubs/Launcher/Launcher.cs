@@ -181,7 +181,7 @@ namespace StandInLauncher
                     error = Act(rest, "type into", i => i.Is("entry", "editor", "search"), Type, needsValue: true);
                     break;
                 case "pick":
-                    error = Act(rest, "pick in", i => i.Is("picker", "date", "time", "slider", "stepper"), Pick, needsValue: true);
+                    error = Act(rest, "pick in", i => i.Is("picker", "date", "time", "slider"), Pick, needsValue: true);
                     break;
                 case "toggle":
                     error = Act(rest, "toggle", i => i.Is("switch", "checkbox", "switchcell"), (i, v) => { Toggle(i); return null; });
@@ -489,9 +489,6 @@ namespace StandInLauncher
                 case ListView list:
                     PrintList(list);
                     break;
-                case ItemsView itemsView:
-                    PrintItems(itemsView);
-                    break;
                 case RefreshView refreshView:
                     var outer = scroller;
                     scroller = refreshView;
@@ -548,17 +545,11 @@ namespace StandInLauncher
                 case Slider slider:
                     Add("slider", slider, null, FormattableString.Invariant($"slider {slider.Value:0.##} ({slider.Minimum:0.##} to {slider.Maximum:0.##})") + Disabled(slider));
                     break;
-                case Stepper stepper:
-                    Add("stepper", stepper, null, FormattableString.Invariant($"stepper {stepper.Value:0.##} ({stepper.Minimum:0.##} to {stepper.Maximum:0.##})") + Disabled(stepper));
-                    break;
                 case ActivityIndicator spinner:
                     if (spinner.IsRunning && quiet == 0)
                     {
                         Line("(busy)");
                     }
-                    break;
-                case WebView web:
-                    Line("web view: " + ((web.Source as UrlWebViewSource)?.Url ?? "(html)"));
                     break;
                 case Layout layout:
                     WalkChildren(layout);
@@ -689,90 +680,6 @@ namespace StandInLauncher
                 appearingPosted = true;
                 StandInDevice.Post(cell.SendAppearing);
             }
-        }
-
-        void PrintItems(ItemsView itemsView)
-        {
-            var outer = scroller;
-            scroller = itemsView;
-            var source = itemsView.ItemsSource?.Cast<object>().ToList() ?? new List<object>();
-            if (source.Count == 0)
-            {
-                if (itemsView.EmptyView is View emptyView)
-                {
-                    Walk(emptyView);
-                }
-                else if (itemsView.EmptyView != null)
-                {
-                    Line(itemsView.EmptyView.ToString());
-                }
-            }
-            bool grouped = itemsView is GroupableItemsView groupable && groupable.IsGrouped;
-            for (int g = 0; g < source.Count; g++)
-            {
-                if (grouped)
-                {
-                    var header = ItemView(itemsView, ((GroupableItemsView)itemsView).GroupHeaderTemplate, source[g]);
-                    Line("-- " + (header != null ? Describe(header) : source[g]?.ToString()) + " --");
-                    foreach (var member in (source[g] as IEnumerable)?.Cast<object>() ?? Enumerable.Empty<object>())
-                    {
-                        PrintItem(itemsView, member);
-                    }
-                }
-                else
-                {
-                    PrintItem(itemsView, source[g]);
-                }
-            }
-            scroller = outer;
-        }
-
-        void PrintItem(ItemsView itemsView, object data)
-        {
-            var view = ItemView(itemsView, itemsView.ItemTemplate, data);
-            var selectable = itemsView is SelectableItemsView selectableView && selectableView.SelectionMode != SelectionMode.None;
-            if (view == null)
-            {
-                if (selectable)
-                {
-                    Add("area", itemsView, data?.ToString(), data?.ToString()).Data = data;
-                }
-                else
-                {
-                    Line(data?.ToString());
-                }
-            }
-            else if (selectable)
-            {
-                var selected = itemsView is SelectableItemsView s && (Equals(s.SelectedItem, data) || (s.SelectedItems?.Contains(data) ?? false));
-                var row = Add("area", itemsView, Describe(view), Describe(view) + (selected ? " (selected)" : ""));
-                row.Data = data;
-                Nested(row, () => Walk(view));
-            }
-            else
-            {
-                Walk(view);
-            }
-        }
-
-        // Android's CollectionView makes a view from the template for each item it shows.
-        View ItemView(ItemsView itemsView, DataTemplate template, object data)
-        {
-            if (template == null)
-            {
-                return null;
-            }
-            return Made(itemsView, data, () =>
-            {
-                var content = (template is DataTemplateSelector selector ? selector.SelectTemplate(data, itemsView) : template).CreateContent();
-                var view = content as View ?? (content as ViewCell)?.View;
-                if (view != null)
-                {
-                    view.BindingContext = data;
-                    itemsView.AddLogicalChild(view);
-                }
-                return view;
-            });
         }
 
         // The cell or view a list made for an item is kept while the list shows it, as
@@ -1116,19 +1023,6 @@ namespace StandInLauncher
                         ScrollTo(item);
                         item.List.NotifyRowTapped(item.Group, item.Index, cell);
                         break;
-                    case SelectableItemsView itemsView:
-                        if (itemsView.SelectionMode == SelectionMode.Multiple)
-                        {
-                            if (!itemsView.SelectedItems.Remove(item.Data))
-                            {
-                                itemsView.SelectedItems.Add(item.Data);
-                            }
-                        }
-                        else
-                        {
-                            itemsView.SelectedItem = item.Data;
-                        }
-                        break;
                     case View view:
                         var taps = view.GestureRecognizers.OfType<TapGestureRecognizer>().ToList();
                         foreach (var tap in taps.Where(t => t.NumberOfTapsRequired <= 1).DefaultIfEmpty(taps.FirstOrDefault()))
@@ -1238,12 +1132,9 @@ namespace StandInLauncher
                     {
                         return $"not a number: \"{value}\"";
                     }
-                    var slider = element as Slider;
-                    var stepper = element as Stepper;
-                    var min = slider?.Minimum ?? stepper.Minimum;
-                    var max = slider?.Maximum ?? stepper.Maximum;
-                    property = slider != null ? Slider.ValueProperty : Stepper.ValueProperty;
-                    chosen = Math.Max(min, Math.Min(max, number));
+                    var slider = (Slider)element;
+                    property = Slider.ValueProperty;
+                    chosen = Math.Max(slider.Minimum, Math.Min(slider.Maximum, number));
                     break;
             }
             StandInDevice.Post(() =>
@@ -1327,7 +1218,7 @@ namespace StandInLauncher
         {
             for (var element = scroller as Element; element != null; element = element.Parent)
             {
-                if (element is ListView || element is RefreshView || element is ItemsView)
+                if (element is ListView || element is RefreshView)
                 {
                     yield return element;
                 }
@@ -1363,23 +1254,15 @@ namespace StandInLauncher
 
         string More(string rest)
         {
-            var target = ScrollerOf(rest, s => s is ListView || s is ItemsView, out var error);
-            if (target == null)
+            var list = (ListView)ScrollerOf(rest, s => s is ListView, out var error);
+            if (list == null)
             {
                 return error;
             }
-            if (target is ListView list)
+            var rows = items.Where(i => i.List == list && i.Cell != null).ToList();
+            if (rows.Count > 0)
             {
-                var rows = items.Where(i => i.List == list && i.Cell != null).ToList();
-                if (rows.Count > 0)
-                {
-                    ScrollTo(rows.Last());
-                }
-            }
-            else
-            {
-                var itemsView = (ItemsView)target;
-                StandInDevice.Post(() => itemsView.SendRemainingItemsThresholdReached());
+                ScrollTo(rows.Last());
             }
             return null;
         }
