@@ -19,8 +19,7 @@ namespace PoolMath.Data
         /// </summary>
         public static ScheduleDayCalculation CalculateSchedule(DateTime day, Pool pool, IEnumerable<PumpScheduleChangeLog> changes)
         {
-            var list = changes?.Where(c => c != null).ToList() ?? new List<PumpScheduleChangeLog>();
-            return CalculateDay(day, pool, list);
+            return CalculateSchedules(day, day, pool, changes).Single();
         }
 
         /// <summary>
