@@ -164,6 +164,7 @@ namespace CydeBex
                 AppSettings.Instance.AuthProvider = u.AuthProvider;
                 AppSettings.Instance.AuthUserId = u.UserId;
                 AppSettings.Instance.AuthDisplayName = u.Name ?? u.Email;
+                AppSettings.Instance.UserHasAutomation = u.HasAutomation ?? false;
 
                 EventService.Track(EventService.EventType.LoggedIn);
 
@@ -201,7 +202,7 @@ namespace CydeBex
             var code = 12 + days + nonce;
             var hash = Util.Hash(code.ToString());
 
-            var body = new SubscriptionRequestBody { Days = 12, Type = days, Nonce = nonce, Token = hash };
+            var body = new SubscriptionRequestBody { Days = days, Type = 12, Nonce = nonce, Token = hash };
 
             await Post("subscription", body);
 
