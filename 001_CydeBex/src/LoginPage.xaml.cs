@@ -170,7 +170,7 @@ namespace CydeBex {
 		protected async void About_Clicked(object sender, EventArgs e) {
 
 			var aboutPage = new AboutPage(true);
-			await App.Instance.NavigateTo(aboutPage);
+			await App.Instance.NavigateToModal(aboutPage);
 		}
 
 		protected override void OnAppearing() {
