@@ -65,7 +65,8 @@ namespace CydeBex
 
         void SelectItemForValue()
         {
-            if (!(ItemsSource is IList items))
+            // The picked item stays when its value is the selected value (items may share a value).
+            if (!(ItemsSource is IList items) || (SelectedItem != null && Equals(GetItemValue(SelectedItem), SelectedValue)))
             {
                 return;
             }
