@@ -1143,6 +1143,8 @@ namespace StandInLauncher
                 control.SetValueFromRenderer(VisualElement.IsFocusedPropertyKey, true);
                 control.SetValueFromRenderer(property, chosen);
                 control.SetValueFromRenderer(VisualElement.IsFocusedPropertyKey, false);
+                // A slider's finger lifts: the drag ends.
+                (element as ISliderController)?.SendDragCompleted();
             });
             return null;
         }
