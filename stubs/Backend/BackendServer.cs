@@ -3,7 +3,7 @@
 // on every other call, stores each user's pools and logs (id, _ts, userId set on write), computes
 // each pool's Overview from its logs, records deletions, pages the sync lists by updatedSince and
 // continuationToken, and never grants a subscription: only a test's call to SetSubscriptionExpiry
-// changes subscriptionExpiryDate.
+// changes subscriptionExpiryDate. A store receipt verifies only as a test's call to AddReceipt set it.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -51,6 +51,7 @@ namespace Backend
         readonly List<SwgModel> swgTypes;
         readonly List<CostType> costTypes;
         readonly WebApplication app;
+        readonly Dictionary<string, DateTime> receipts = new Dictionary<string, DateTime>();
 
         /// <summary>
         /// Base address, e.g. http://127.0.0.1:5080 (no trailing slash).
@@ -129,6 +130,29 @@ namespace Backend
 
                 store.Get(userId).SubscriptionExpiryDate = expiry;
                 store.Save(userId);
+            }
+        }
+
+        /// <summary>
+        /// For tests only: subscription/verify/google answers this expiry for the purchase token
+        /// (of a purchase the test added to the store stand-in). subscriptionExpiryDate stays.
+        /// </summary>
+        public void AddReceipt(string purchaseToken, DateTime expiryUtc)
+        {
+            lock (receipts)
+            {
+                receipts[purchaseToken] = expiryUtc;
+            }
+        }
+
+        /// <summary>
+        /// What subscription, subscription/log and subscription/verify/google received from the user, oldest first.
+        /// </summary>
+        public List<JObject> SubscriptionCalls(string userId)
+        {
+            lock (store)
+            {
+                return store.Get(userId).SubscriptionCalls.Select(c => (JObject)c.DeepClone()).ToList();
             }
         }
 
@@ -413,7 +437,10 @@ namespace Backend
                 var form = await ReadForm(ctx);
                 var received = new JObject { ["subscriptionId"] = form["subscriptionId"].ToString(), ["token"] = form["token"].ToString() };
                 Record(ctx, "subscription/verify/google", received);
-                return Json(new ReceiptVerification());
+                lock (receipts)
+                {
+                    return Json(new ReceiptVerification { Expiration = receipts.TryGetValue(form["token"].ToString(), out var expiry) ? expiry : (DateTime?)null });
+                }
             });
         }
 

@@ -2,11 +2,16 @@
 // so that it hands out 001's own CydeBex.InAppBillingProduct and CydeBex.InAppBillingPurchase.
 // It is a store that answers unpaid: it knows the product "pro1year", has no purchases but those
 // a test adds with AddPurchase, and cannot take payment, so PurchaseAsync always fails.
+// A test running the app in another process adds them by writing store-purchases.json (a JSON
+// array of InAppBillingPurchase) in the device folder: only a test writes that file, never the app.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using CydeBex;
+using Newtonsoft.Json;
+using Xamarin.Essentials;
 
 namespace Plugin.InAppBilling
 {
@@ -49,12 +54,15 @@ namespace Plugin.InAppBilling
         }
 
         /// <summary>
-        /// The purchases added with AddPurchase, whatever the item type; none otherwise.
+        /// The purchases added with AddPurchase or the test's file, whatever the item type; none otherwise.
         /// </summary>
         public Task<IEnumerable<InAppBillingPurchase>> GetPurchasesAsync(ItemType itemType)
         {
+            var file = Path.Combine(Path.GetDirectoryName(FileSystem.AppDataDirectory), "store-purchases.json");
+            var written = File.Exists(file) ? JsonConvert.DeserializeObject<List<InAppBillingPurchase>>(File.ReadAllText(file)) : new List<InAppBillingPurchase>();
             lock (purchases)
             {
+                purchases.AddRange(written.Where(w => !purchases.Any(p => p.PurchaseToken == w.PurchaseToken)).ToList());
                 return Task.FromResult<IEnumerable<InAppBillingPurchase>>(purchases.ToList());
             }
         }
