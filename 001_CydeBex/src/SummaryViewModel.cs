@@ -125,15 +125,8 @@ namespace CydeBex
             Pool pool = Pool;
             if (pool != null && DataClient.Instance != null)
             {
-                // Only "testlog" entries whose timestamp lies within From..To inclusive are kept;
-                // with none, Refresh returns before touching charts, expenses or maintenance, so
-                // those keep whatever the previous refresh left.
+                // Only "testlog" entries whose timestamp lies within From..To inclusive are kept.
                 List<TestLog> testLogs = DataClient.Instance.GetLogs(pool.Id, From, To)?.Where(l => l.Type == "testlog").Where(IsInRange).Select(l => l as TestLog).ToList();
-                if (testLogs == null || testLogs.Count <= 0)
-                {
-                    return;
-                }
-
                 List<ChemicalLog> chemLogs = DataClient.Instance.GetLogs(pool.Id, From, To)?.Where(l => l.Type == "chemlog").Where(IsInRange).Select(l => l as ChemicalLog).ToList();
                 IEnumerable<ScheduleDayCalculation> scheduledDays = DataClient.Instance.CalculateSchedules(From, To, pool);
                 // Only the free chlorine summary receives the scheduled days between From and To.
