@@ -55,6 +55,7 @@ namespace CydeBex
                 await LastYear();
             }
             completedInitialLoad = true;
+            fromFromButton = toFromButton = false;
         }
 
         private async void From_DateSelected(object sender, DateChangedEventArgs e)

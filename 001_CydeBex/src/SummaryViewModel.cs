@@ -54,7 +54,12 @@ namespace CydeBex
 
         public DateTime From { get; set; }
 
-        public DateTime To { get; set; }
+        private DateTime to;
+
+        /// <summary>
+        /// The "To" picker hands back midnight; the range runs to the end of that day.
+        /// </summary>
+        public DateTime To { get => to; set => to = value.Date.AddDays(1).AddTicks(-1); }
 
         public FcTypeSummary FcSummary { get; set; }
 
