@@ -35,7 +35,13 @@ namespace CydeBex
                 additionType == ChemicalAdditionType.ChlorTab_3 ||
                 additionType == ChemicalAdditionType.CalHypoGranular ||
                 additionType == ChemicalAdditionType.CalDihydrateNormal ||
-                additionType == ChemicalAdditionType.CalciumFlake;
+                additionType == ChemicalAdditionType.CalciumFlake ||
+                additionType == ChemicalAdditionType.CalHypo48 ||
+                additionType == ChemicalAdditionType.CalHypo53 ||
+                additionType == ChemicalAdditionType.CalHypo65 ||
+                additionType == ChemicalAdditionType.CalHypo73 ||
+                additionType == ChemicalAdditionType.CalciumChloride ||
+                additionType == ChemicalAdditionType.CalciumChlorideDihydrate;
         }
     }
 }

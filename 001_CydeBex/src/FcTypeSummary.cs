@@ -38,7 +38,14 @@ namespace CydeBex
                 additionType == ChemicalAdditionType.CalHypoGranular || 
                 additionType == ChemicalAdditionType.Salt ||
                 additionType == ChemicalAdditionType.ChlorTab_3_Inch ||
-                additionType == ChemicalAdditionType.ChlorSwgBoost;
+                additionType == ChemicalAdditionType.ChlorSwgBoost ||
+                additionType == ChemicalAdditionType.Bleach ||
+                additionType == ChemicalAdditionType.CalHypo48 ||
+                additionType == ChemicalAdditionType.CalHypo53 ||
+                additionType == ChemicalAdditionType.CalHypo65 ||
+                additionType == ChemicalAdditionType.CalHypo73 ||
+                additionType == ChemicalAdditionType.LithiumHypo ||
+                additionType == ChemicalAdditionType.ChlorineGas;
         }
     }
 }

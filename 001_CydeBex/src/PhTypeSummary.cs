@@ -46,7 +46,18 @@ namespace CydeBex
                 additionType == ChemicalAdditionType.Ph_IncreaserSodaAsh ||
                 additionType == ChemicalAdditionType.MuriaticAcid ||
                 additionType == ChemicalAdditionType.Ph_IncreaserPentaBorate ||
-                additionType == ChemicalAdditionType.Ph_Increaser;
+                additionType == ChemicalAdditionType.Ph_Increaser ||
+                additionType == ChemicalAdditionType.ChlorineGas ||
+                additionType == ChemicalAdditionType.Baume15 ||
+                additionType == ChemicalAdditionType.MuriaticAcid14 ||
+                additionType == ChemicalAdditionType.MuriaticAcid31 ||
+                additionType == ChemicalAdditionType.DryAcid ||
+                additionType == ChemicalAdditionType.SodaAsh ||
+                additionType == ChemicalAdditionType.Borax ||
+                additionType == ChemicalAdditionType.TetraboratePentahydrate ||
+                additionType == ChemicalAdditionType.BoricAcid ||
+                additionType == ChemicalAdditionType.BakingSoda ||
+                additionType == ChemicalAdditionType.DryStabilizer;
         }
     }
 }

@@ -42,7 +42,15 @@ namespace CydeBex
                 additionType == ChemicalAdditionType.SodiumBisulfate ||
                 additionType == ChemicalAdditionType.Ph_IncreaserSodaAsh ||
                 additionType == ChemicalAdditionType.MuriaticAcid ||
-                additionType == ChemicalAdditionType.Ph_Increaser;
+                additionType == ChemicalAdditionType.Ph_Increaser ||
+                additionType == ChemicalAdditionType.Baume15 ||
+                additionType == ChemicalAdditionType.MuriaticAcid14 ||
+                additionType == ChemicalAdditionType.MuriaticAcid31 ||
+                additionType == ChemicalAdditionType.DryAcid ||
+                additionType == ChemicalAdditionType.SodaAsh ||
+                additionType == ChemicalAdditionType.Borax ||
+                additionType == ChemicalAdditionType.TetraboratePentahydrate ||
+                additionType == ChemicalAdditionType.BakingSoda;
         }
     }
 }

@@ -36,6 +36,8 @@ namespace CydeBex
                 case ChemicalAdditionType.Dichlor:
                 case ChemicalAdditionType.Cya:
                 case ChemicalAdditionType.LiquidCyaAdjustment:
+                case ChemicalAdditionType.DryStabilizer:
+                case ChemicalAdditionType.LiquidStabilizer:
                     return true;
                 default:
                     return false;
@@ -75,6 +77,13 @@ namespace CydeBex
                 case ChemicalAdditionType.TriShockShock:
                 case ChemicalAdditionType.TriShockChlor:
                 case ChemicalAdditionType.TabChloro:
+                case ChemicalAdditionType.Bleach:
+                case ChemicalAdditionType.CalHypo48:
+                case ChemicalAdditionType.CalHypo53:
+                case ChemicalAdditionType.CalHypo65:
+                case ChemicalAdditionType.CalHypo73:
+                case ChemicalAdditionType.LithiumHypo:
+                case ChemicalAdditionType.ChlorineGas:
                     return true;
                 default:
                     return false;
@@ -103,6 +112,9 @@ namespace CydeBex
                 case ChemicalAdditionType.Borates:
                 case ChemicalAdditionType.LiquidBorateAdjustment:
                 case ChemicalAdditionType.BorateAdjustment:
+                case ChemicalAdditionType.Borax:
+                case ChemicalAdditionType.BoricAcid:
+                case ChemicalAdditionType.TetraboratePentahydrate:
                     return true;
                 default:
                     return false;
@@ -204,7 +216,7 @@ namespace CydeBex
                                                     // total across strengths would give the wrong ppm.
                                                     // Bleach with no percent, or a percent of 0, shares
                                                     // the plain name.
-                                                    var bleachText = l.Chemical.Value == ChemicalAdditionType.BleachLiquid
+                                                    var bleachText = (l.Chemical.Value == ChemicalAdditionType.Bleach || l.Chemical.Value == ChemicalAdditionType.BleachLiquid)
                                                         && l.Percent != null && l.Percent.Value > 0
                                                             ? $" • {l.Percent.Value}%"
                                                             : string.Empty;
