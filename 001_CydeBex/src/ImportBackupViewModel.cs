@@ -87,7 +87,7 @@ namespace CydeBex
             {
                 return cancelCommand ?? (cancelCommand = new AsyncCommand(async () =>
                 {
-                   await App.Instance.Navigation.PopModalAsync(true);
+                   await App.Instance.Navigation.PopAsync(true);
                 }));
             }
         }
@@ -126,8 +126,8 @@ namespace CydeBex
                             HudService.Dismiss();
                         }
 
-                        // The modal closes whether the import succeeded or failed.
-                        await App.Instance.Navigation.PopModalAsync(true);
+                        // The page closes whether the import succeeded or failed.
+                        await App.Instance.Navigation.PopAsync(true);
                 }));
             }
         }

@@ -77,7 +77,7 @@ namespace CydeBex
             {
                 return cancelCommand ?? (cancelCommand = new AsyncCommand(async () =>
                 {
-                   await App.Instance.Navigation.PopModalAsync(true);
+                   await App.Instance.Navigation.PopAsync(true);
                 }));
             }
         }
@@ -188,7 +188,7 @@ namespace CydeBex
                             HudService.Dismiss();
                         }
 
-                        await App.Instance.Navigation.PopModalAsync(true);
+                        await App.Instance.Navigation.PopAsync(true);
                     }
                     else
                     {
