@@ -33,10 +33,10 @@ namespace CydeBex
                 {
                     var results = await importer.Import(TestLogImport.FIELD_MAPPINGS.ToArray(), filestream);
 
-                    this.Results = results;
                     // True only when at least one row parsed; a file with only failed rows stays
                     // invalid.
                     this.ValidImport = results?.Parsed?.Count > 0;
+                    this.Results = results;
                 }
                 catch (Exception e)
                 {
@@ -54,8 +54,8 @@ namespace CydeBex
             {
                 results = value;
                 // ValidImport has no notifier of its own, so it is raised here; it is set just
-                // after this, so the view may read the earlier value.
-                NotifyPropertiesChanged("Ok", "Errors", "Lines", "ValidImport", "InvalidImport");
+                // before this, so the view reads the new value.
+                NotifyPropertiesChanged("Ok", "Errors", "Lines", "ValidImport", "InvalidImport", "HasErrors", "Results");
             }
         }
 
@@ -102,10 +102,8 @@ namespace CydeBex
                         {
                             foreach (var item in Results.Parsed)
                             {
-                                // A row becomes a maintenance log when any of these is present;
-                                // Vacuumed alone does not trigger one, though it is copied when
-                                // another field does.
-                                if (item.Backwashed || item.Brushed || item.CleanedFilter || item.FlowRate.HasValue || item.Pressure.HasValue || item.PumpRunTime.HasValue || item.SWGCellPercent.HasValue)
+                                // A row becomes a maintenance log when any of these is present.
+                                if (item.Vacuumed || item.Backwashed || item.Brushed || item.CleanedFilter || item.FlowRate.HasValue || item.Pressure.HasValue || item.PumpRunTime.HasValue || item.SWGCellPercent.HasValue)
                                 {
                                     var log = new MaintenanceLog()
                                     {
@@ -124,13 +122,14 @@ namespace CydeBex
                                     logs.Add(log);
                                 }
                                 
-                                // Only a note log's pool and time are set from the row.
+                                // A note log takes the row's pool, time and text.
                                 if (!string.IsNullOrEmpty(item.Notes))
                                 {
                                     var notelog = new NoteLog()
                                     {
                                         LogTimestamp = item.Timestamp,
                                         PoolId = poolId,
+                                        Notes = item.Notes,
                                     };
                                     
                                     logs.Add(notelog);

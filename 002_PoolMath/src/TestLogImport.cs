@@ -56,7 +56,7 @@ namespace PoolMath {
 		/// are lower case and mostly without spaces.
 		/// </summary>
 		public static readonly List<FieldMappingDefinition> FIELD_MAPPINGS = new List<FieldMappingDefinition> {
-			new FieldMappingDefinition("Timestamp", typeof(DateTime), "date", "time", "timestamp", "when", "date time", "date/time"),
+			new FieldMappingDefinition("Timestamp", typeof(DateTime), "date", "time", "timestamp", "when", "date time", "date/time", "datetime"),
 			new FieldMappingDefinition("FreeChlorine", typeof(double?), "fc", "bleach", "chlorine", "freechlorine", "sanitizer"),
 			new FieldMappingDefinition("CombinedChlorine", typeof(double?), "cc", "combinedchlorine"),
 			new FieldMappingDefinition("Cya", typeof(double?), "cya", "cyanuricacid"),
