@@ -664,13 +664,13 @@ namespace PoolMath
                 double of;
                 if (chType == CalciumHardnessType.CalciumChlorideDihydrate)
                 {
-                    of = (toCH - fromCH) * GetGallons(volume, volumeInUnit) / 6754.11;
+                    of = (toCH - fromCH) * GetGallons(volume, volumeInUnit) / 5098.82;
                     result.Volume = LocalizeVolumeOunces(of * 0.7988, toUnit);
                     result.Weight = LocalizeWeightOunces(of , toUnit);
                 }
                 else
                 {
-                    of = (toCH - fromCH) * GetGallons(volume, volumeInUnit) / 5098.82;
+                    of = (toCH - fromCH) * GetGallons(volume, volumeInUnit) / 6754.11;
                     result.Volume = LocalizeVolumeOunces(of * 1.148, toUnit);
                     result.Weight = LocalizeWeightOunces(of , toUnit);
                 }

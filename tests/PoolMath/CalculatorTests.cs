@@ -78,9 +78,9 @@ namespace CydeBex.Tests.PoolMath
         [Fact]
         public void CalciumHardness_RaiseInMetricAndWaterReplacement()
         {
-            // 40000 L is truncated to 10566 gal; 100 ppm * 10566 / 5098.82 = 207.2 oz = 5875 g
+            // 40000 L is truncated to 10566 gal; 100 ppm * 10566 / 6754.11 = 156.4 oz = 4435 g
             var raise = Calculator.CalculateCH(100, CalciumHardnessType.CalciumChloride, 200, 300, 40000, Units.Metric, Units.Metric);
-            Assert.Equal(5875, raise.Weight);
+            Assert.Equal(4435, raise.Weight);
             Assert.False(raise.ReplaceWater);
 
             // 500 -> 300 with 100 ppm fill water: replace 100 - 200 / 400 * 100 = 50%
