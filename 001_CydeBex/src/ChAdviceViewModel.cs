@@ -31,9 +31,9 @@ namespace CydeBex
             set
             {
                 fillCh = value;
-                // Only the amount texts are refreshed here. Raise, CantLower and the other derived
+                // Only the amount texts and CantLower are refreshed here. Raise and the other derived
                 // properties keep their old values until another input changes.
-                NotifyPropertiesChanged(nameof(Volume), nameof(Weight));
+                NotifyPropertiesChanged(nameof(Volume), nameof(Weight), nameof(CantLower));
             }
         }
         public bool CantLower
@@ -189,7 +189,7 @@ namespace CydeBex
 
         protected override string[] AllPropertiesToNotify => new[] { nameof(Pool), nameof(Raise), nameof(Lower), nameof(NoChange),
                     nameof(Volume), nameof(Weight), nameof(RecommendedText), nameof(IdealText), nameof(OutsideSuggestedRange), nameof(SuggestedRangeWarningText),
-                    nameof(SuggestedRangeWarningColor), nameof(OutsideSuggestedRange), nameof(CalciumHardnessType) };
+                    nameof(SuggestedRangeWarningColor), nameof(OutsideSuggestedRange), nameof(CalciumHardnessType), nameof(CantLower) };
 
         public void LoadLastTestLogValues()
         {
