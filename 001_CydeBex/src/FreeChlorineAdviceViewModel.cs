@@ -46,9 +46,7 @@ namespace CydeBex
         {
             get
             {
-                // Any unit setting other than Imperial is treated as Metric when filtering the jug
-                // sizes.
-                var unitType = Pool.Units == Units.Imperial ? Units.Imperial : Units.Metric;
+                var unitType = Pool.Units;
                 return ChemicalTypes.BleachJugSizes.Where(i => i.Unit == unitType).ToList();
             }
         }
