@@ -69,6 +69,7 @@ namespace CydeBex
                 Logs.Clear();
 
                 CurrentPool = db.LoadPool(poolId);
+                CurrentPool.UpdateSuggestedTargets(true);
 
                 return Task.CompletedTask;
             });
