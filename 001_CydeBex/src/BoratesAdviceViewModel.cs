@@ -177,8 +177,8 @@ namespace CydeBex
             {
                 LogTimestamp = DateTime.UtcNow,
                 PoolId = Pool.Id,
-                Amount = rsp.Volume,
-                Unit = rsp.Unit == Units.US ?  UnitOfMeasurement.OunceWeight : UnitOfMeasurement.Liter,
+                Amount = rsp.Weight,
+                Unit = rsp.Unit == Units.Metric ? UnitOfMeasurement.Grams : UnitOfMeasurement.Ounces,
                 Chemical = ChemicalTypes.GetAdditionType(BoratesType)
             };
             return log;
@@ -191,7 +191,7 @@ namespace CydeBex
                 LogTimestamp = DateTime.UtcNow,
                 PoolId = Pool.Id,
                 Amount = rsp.MuriaticAcid,
-                Unit = rsp.Unit == Units.US ? UnitOfMeasurement.OunceWeight : UnitOfMeasurement.Liter,
+                Unit = rsp.Unit == Units.Metric ? UnitOfMeasurement.Milliliters : UnitOfMeasurement.FluidOunces,
                 Chemical = ChemicalAdditionType.MuriaticAcid
             };
             return log;

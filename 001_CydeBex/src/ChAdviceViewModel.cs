@@ -223,7 +223,7 @@ namespace CydeBex
                 LogTimestamp = DateTime.UtcNow,
                 PoolId = Pool.Id,
                 Amount = rsp.Weight,
-                Unit = rsp.Unit == Units.US ? UnitOfMeasurement.Pound : UnitOfMeasurement.Kilogram,
+                Unit = rsp.Unit == Units.Metric ? UnitOfMeasurement.Grams : UnitOfMeasurement.Ounces,
                 Chemical = ChemicalTypes.GetAdditionType(this.CalciumHardnessType)
             };
             return log;

@@ -169,14 +169,14 @@ namespace CydeBex
             if (IsRaiseVolumeVisible)
             {
                 log.Amount = values.Volume;
-                // The log unit follows the unit system of the result: millilitres or ounces for
-                // liquid, grams or pounds for powder.
-                log.Unit = values.Unit == Units.Metric ? UnitOfMeasurement.Milliliters : UnitOfMeasurement.Ounce;
+                // The log unit follows the unit system of the result: millilitres or fluid ounces
+                // for liquid, grams or ounces for powder.
+                log.Unit = values.Unit == Units.Metric ? UnitOfMeasurement.Milliliters : UnitOfMeasurement.FluidOunces;
             }
             else
             {
                 log.Amount = values.Weight;
-                log.Unit = values.Unit == Units.Metric ? UnitOfMeasurement.Grams : UnitOfMeasurement.Pounds;
+                log.Unit = values.Unit == Units.Metric ? UnitOfMeasurement.Grams : UnitOfMeasurement.Ounces;
             }
             log.Chemical = ChemicalTypes.GetAdditionType(CyaType);
             return log;

@@ -589,18 +589,18 @@ namespace CydeBex
             }
             else
             {
-                // IsVolumeVisible is always false, so liquid sanitizer logs a volume (ounces or
-                // liters) and everything else logs a weight (pounds or grams), following the
-                // calculator's unit system.
+                // IsVolumeVisible is always false, so liquid sanitizer logs a volume (fluid ounces
+                // or milliliters) and everything else logs a weight (ounces or grams), following
+                // the calculator's unit system.
                 if (IsVolumeVisible || IsBleachVisible)
                 {
                     log.Amount = calcResult.Volume;
-                    log.Unit = calcResult.Unit == Units.Imperial ? UnitOfMeasurement.Ounces : UnitOfMeasurement.Liters;
+                    log.Unit = calcResult.Unit == Units.Metric ? UnitOfMeasurement.Milliliters : UnitOfMeasurement.FluidOunces;
                 }
                 else
                 {
                     log.Amount = calcResult.Weight;
-                    log.Unit = calcResult.Unit == Units.Imperial ? UnitOfMeasurement.Pounds : UnitOfMeasurement.Grams;
+                    log.Unit = calcResult.Unit == Units.Metric ? UnitOfMeasurement.Grams : UnitOfMeasurement.Ounces;
                 }
                 if (SanitizerType == SanitizerType.Liquid)
                 {
