@@ -213,10 +213,8 @@ namespace CydeBex
                     {
                         var log = GetChemicalLog();
                         var action = await DialogService.DisplayActionSheet(Parent, "Log that I've added...", "Cancel", null, "Suggested Amount", $"Different Amount...");
-                        // The suggested amount is saved straight away when chosen, and also when
-                        // the calculated amount is missing or not positive, whatever option was
-                        // picked, including Cancel.
-                        if (action == "Suggested Amount" || !log.Amount.HasValue || log.Amount <= 0)
+                        // The suggested amount is saved straight away when chosen; Cancel saves nothing.
+                        if (action == "Suggested Amount")
                         {
                             HudService.ShowHud(LocalizedStrings.Instance.Saving);
                             try
