@@ -366,12 +366,13 @@ namespace CydeBex
             var results = ChemicalTypes.UnitsOfMeasurement.Where(m => m.State == SelectedType.State);
 
             this.ChemicalUnits.ReplaceRange(results);
+            selectedUnitOfMeasurement = results.Contains(selectedUnitOfMeasurement) ? selectedUnitOfMeasurement : null;
             
             //choose a previously selected item for the units if possible
             var key = SelectedType.Value.ToString();
             var selected = SimplePreference.Get($"EffectsOfAddingUnitPrefs_{key}", (string)null);
             // An unparseable or no-longer-offered saved unit is ignored and the current selection
-            // is kept.
+            // is kept if the new list offers it, else the getter's default applies.
             if (!string.IsNullOrEmpty(selected) && Enum.TryParse<UnitOfMeasurement>(selected, out var selectedUnit))
             {
                 var found = results.FirstOrDefault(cu => cu.Value == selectedUnit);
