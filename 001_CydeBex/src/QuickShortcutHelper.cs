@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Threading.Tasks;
 using Xamarin.Forms;
 
@@ -29,23 +30,41 @@ namespace CydeBex
             queuedCallback = null;
 
             Page page = null;
+            string logType = null;
             switch (shortcut)
             {
                 case QuickShortcut.NewTestLog:
                     page = new TestLogPage(null, true, callback);
+                    logType = "testlog";
                     break;
                 case QuickShortcut.NewChemicalLog:
                     page = new ChemicalLogPage(null, true, callback);
+                    logType = "chemlog";
                     break;
                 case QuickShortcut.NewMaintenanceLog:
                     page = new MaintenanceLogPage(null, true, callback);
+                    logType = "maintlog";
                     break;
                 case QuickShortcut.NewNoteLog:
                     page = new NoteLogPage(null, true, callback);
+                    logType = "notelog";
                     break;
                 case QuickShortcut.NewCostLog:
                     page = new CostLogPage(null, true, callback);
+                    logType = "costlog";
                     break;
+            }
+
+            // The same gate as the New Log chooser: one log of each type while unpaid. The logs are
+            // read from the local database, as the start-up sync may not have listed them yet.
+            if (!SubscriptionHelper.IsSubscribed && DataClient.Instance.GetLogs(DataClient.Instance.CurrentPool?.Id).Any(l => l.Type == logType))
+            {
+                if (await DialogService.DisplayAlert("Premium Subscription Required", "To store unlimited logs, please subscribe to Pool Math Premium.", "Subscribe", "Cancel"))
+                {
+                    await App.Instance.NavigateTo(new SubscribePage(), true);
+                }
+
+                return;
             }
 
             if (page != null)
