@@ -86,9 +86,8 @@ namespace CydeBex
 
         public double? Price
         {
-            // Shows 0 when no cost is set, while the log itself stays null until the user enters a
-            // value.
-            get => Log.Cost.GetValueOrDefault();
+            // Stays null until the user enters a value; the entry's placeholder shows 0.
+            get => Log.Cost;
             set
             {
                 Log.Cost = value;

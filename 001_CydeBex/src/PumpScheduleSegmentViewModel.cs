@@ -35,6 +35,7 @@ namespace CydeBex
             get => Segment.StartTime;
             set
             {
+                if (StartTime == value) return;
                 Segment.StartTime = value;
                 Changed(nameof(StartTime));
             }
@@ -45,6 +46,7 @@ namespace CydeBex
             get => Segment.EndTime;
             set
             {
+                if (EndTime == value) return;
                 Segment.EndTime = value;
                 Changed(nameof(EndTime));
             }
@@ -55,6 +57,7 @@ namespace CydeBex
             get => Segment.SwgPercent;
             set
             {
+                if (SwgPercent == value) return;
                 Segment.SwgPercent = value;
                 Changed(nameof(SwgPercent));
             }
@@ -68,6 +71,7 @@ namespace CydeBex
             get => Segment.Speed;
             set
             {
+                if (Speed == value) return;
                 Segment.Speed = value.HasValue ? (int?)value.Value : null;
                 Changed(nameof(Speed));
             }
@@ -78,6 +82,7 @@ namespace CydeBex
             get => Segment.Heat;
             set
             {
+                if (Heat == value) return;
                 Segment.Heat = value;
                 Changed(nameof(Heat));
             }
@@ -88,6 +93,7 @@ namespace CydeBex
             get => Segment.HeatTemp;
             set
             {
+                if (HeatTemp == value) return;
                 Segment.HeatTemp = value;
                 Changed(nameof(HeatTemp));
             }
