@@ -14,9 +14,9 @@ namespace CydeBex
         private ChemicalLogViewModel viewModel;
         private ICacheProvider cacheProvider;
         /// <summary>
-        /// Page for adding or editing a chemical log entry. For new entries, the generator cell
-        /// percent and pump hours are prefilled from saved preferences. Those values are saved back
-        /// when the page closes.
+        /// Page for adding or editing a chemical log entry. For a new SWG addition, the generator
+        /// cell percent and pump hours are prefilled from saved preferences when SWG is picked.
+        /// Those values are saved back when the page closes.
         /// </summary>
         public ChemicalLogPage(ChemicalLog log = null, bool fromShortcut = false, Action callback = null)
         {
@@ -26,23 +26,24 @@ namespace CydeBex
 
             // Once a chemical is picked, focus moves to the amount entry. This is posted to the
             // main thread because the handler may be called from elsewhere.
-            viewModel.ChemicalPickedHandler = obj => Device.BeginInvokeOnMainThread(() => entryAmount.Focus());
-
-            // Edits keep their stored values. Only new logs take the remembered generator
-            // settings, and only where the current value is null or negative.
-            if (!viewModel.IsEditing)
+            viewModel.ChemicalPickedHandler = obj =>
             {
-                try
+                // Edits keep their stored values. Only new SWG additions take the remembered
+                // generator settings, and only where the current value is null or negative.
+                if (!viewModel.IsEditing && viewModel.IsSWG)
                 {
-                    if (viewModel.SwgPercent == null || viewModel.SwgPercent < 0)
-                        viewModel.SwgPercent = SimplePreference.Get("SwgCellPercent", (double?)null);
-                    if (viewModel.SwgTime == null || viewModel.SwgTime < 0)
-                        viewModel.SwgTime = SimplePreference.Get("SwgRunTime", (double?)null);
+                    try
+                    {
+                        if (viewModel.SwgPercent == null || viewModel.SwgPercent < 0)
+                            viewModel.SwgPercent = SimplePreference.Get("SwgCellPercent", (double?)null);
+                        if (viewModel.SwgTime == null || viewModel.SwgTime < 0)
+                            viewModel.SwgTime = SimplePreference.Get("SwgRunTime", (double?)null);
+                    }
+                    catch { }
+                    viewModel.NotifyPropertiesChanged(nameof(viewModel.SwgPercent), nameof(viewModel.SwgTime));
                 }
-                catch { }
-            }
-            // The prefill runs before the binding is set, so the first bind already shows the
-            // restored values.
+                Device.BeginInvokeOnMainThread(() => entryAmount.Focus());
+            };
             InitializeComponent();
             BindingContext = viewModel;
         }
@@ -58,9 +59,9 @@ namespace CydeBex
         {
             DisplayService.KeepScreenOn = false;
             base.OnDisappearing();
-            // Values from an edited log are never saved as the new defaults. Null fields leave the
-            // stored preference as it is.
-            if (!viewModel.IsEditing)
+            // Values from an edited log or another chemical are never saved as the new defaults.
+            // Null fields leave the stored preference as it is.
+            if (!viewModel.IsEditing && viewModel.IsSWG)
             {
                 try
                 {

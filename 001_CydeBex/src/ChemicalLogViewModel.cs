@@ -50,10 +50,11 @@ namespace CydeBex
             get
             {
                 // If the log's unit is not among the units allowed for the current chemical, the
-                // getter overwrites Log.Unit with the first listed unit before returning it.
+                // getter overwrites Log.Unit with the first listed unit of the pool's units before
+                // returning it.
                 if (this.Log != null && this.ChemicalUnits.Any(cu => cu?.Value == this.Log?.Unit) == false)
                 {
-                    this.Log.Unit = this.ChemicalUnits.FirstOrDefault(u => u.Value == u.Value)?.Value ?? this.ChemicalUnits.First().Value;
+                    this.Log.Unit = this.ChemicalUnits.FirstOrDefault(u => u.Unit == this.Pool.Units)?.Value ?? this.ChemicalUnits.First().Value;
                 }
 
                 // Throws if Log is null, since only the reset above is guarded.
@@ -147,6 +148,7 @@ namespace CydeBex
             set
             {
                 this.Pool.SwgLbsPerDay = value;
+                this.NotifyPropertyChanged(nameof(SwgPounds));
                 this.NotifyPropertyChanged(nameof(FormattedSWGFcPpm));
             }
         }
