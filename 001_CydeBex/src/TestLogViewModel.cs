@@ -69,7 +69,7 @@ namespace CydeBex
 
                 // Formatted to three decimals, e.g. 0.1234 shows as "0.123"; a null result from
                 // CalculateCSI shows as "N/A".
-                var tempCSI = Log?.CalculateCSI(Pool, Pool?.Units ?? Units.USStandard)?.ToString("0.000");
+                var tempCSI = Log?.CalculateCSI(Pool, SelectedWaterTempUnit)?.ToString("0.000");
 
                 return tempCSI ?? "N/A";
             }
@@ -97,6 +97,7 @@ namespace CydeBex
                 }
 
                 SimplePreference.SetWaterTempUnit(value);
+                NotifyPropertyChanged(nameof(CsiValue));
             }
         }
 
