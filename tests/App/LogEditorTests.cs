@@ -9,8 +9,6 @@ namespace CydeBex.Tests.App
     // Log editors and the shortcuts' free-log gate (issue 10: A3, F2, F3, F6, F7).
     public class LogEditorTests
     {
-        static string PoolId(AppSession session) => (string)session.Pools()[0]["id"];
-
         [Fact]
         public void ShortcutMeetsTheFreeLogGateUntilPaid()
         {
@@ -41,16 +39,13 @@ namespace CydeBex.Tests.App
             {
                 session.StartWithPool();
                 var segment = new { startTime = "08:00:00", endTime = "12:00:00", speed = 2000 };
-                session.Api(HttpMethod.Post, "pumpschedules", new { type = "pumpschedule", poolId = PoolId(session), dailySchedule = new { segments = new[] { segment } } });
+                session.Api(HttpMethod.Post, "pumpschedules", new { type = "pumpschedule", poolId = (string)session.Pools()[0]["id"], dailySchedule = new { segments = new[] { segment } } });
                 session.Do("pause");
                 session.Do("resume");
 
-                foreach (var editor in new[] { "Track an Expense", "Add Chemicals" })
-                {
-                    session.Do("tap \"New Log\"");
-                    session.Do("tap \"" + editor + "\"");
-                    Assert.Contains("# Backyard", session.Do("tap Cancel"));
-                }
+                session.Do("tap \"New Log\"");
+                session.Do("tap \"Track an Expense\"");
+                Assert.Contains("# Backyard", session.Do("tap Cancel"));
 
                 session.Do("tap Logs");
                 session.Do("tap \"8:00 am\"");
@@ -80,6 +75,10 @@ namespace CydeBex.Tests.App
                 session.Backend.SetSubscriptionExpiry(AppSession.UserId, DateTime.UtcNow.AddDays(365));
                 session.Do("pause");
                 session.Do("resume");
+                // The bleach's 6 % is neither a new log's percent nor a change on open.
+                session.Do("tap \"New Log\"");
+                session.Do("tap \"Add Chemicals\"");
+                Assert.Contains("# Backyard", session.Do("tap Cancel"));
                 session.Do("tap \"New Log\"");
                 session.Do("tap \"Add Chemicals\"");
                 session.Do("tap \"Choose a Chemical Type...\"");
