@@ -79,15 +79,8 @@ namespace CydeBex
         {
             // allow non-sub users to create one of each log type
             // only provide a maximum/limit of logs for non-sub users
-            if (!SubscriptionHelper.IsSubscribed && DataClient.Instance.Logs.Any(l => l.Type == LogType))
+            if (!await SubscriptionHelper.MayAddLog(DataClient.Instance.Logs, LogType))
             {
-                if (await DialogService.DisplayAlert("Premium Subscription Required", "To store unlimited logs, please subscribe to Pool Math Premium.", "Subscribe", "Cancel"))
-                {
-                    var subscribePage = new SubscribePage();
-                    App.Instance.HideDrawer();
-                    await App.Instance.NavigateTo(subscribePage, true);
-                }
-
                 return;
             }
 

@@ -104,21 +104,8 @@ namespace CydeBex
 
             // Free users may keep one log of each type: once any log of the chosen type exists,
             // the new page is never opened, whether or not they subscribe.
-            if (SubscriptionHelper.IsSubscribed == false &&
-                DataClient.Instance.Logs.Any(l => l.Type == logType))
+            if (!await SubscriptionHelper.MayAddLog(DataClient.Instance.Logs, logType))
             {
-                var sub = await DialogService.DisplayAlert(
-                    "Premium Subscription Required",
-                    "To store unlimited logs, please subscribe to Pool Math Premium.",
-                    "Subscribe",
-                    "Cancel");
-                if (sub)
-                {
-                    var subpage = new SubscribePage();
-                    App.Instance.HideDrawer();
-                    await App.Instance.NavigateTo(subpage, true);
-                }
-
                 return;
             }
 

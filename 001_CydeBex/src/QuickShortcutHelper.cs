@@ -1,5 +1,4 @@
 using System;
-using System.Linq;
 using System.Threading.Tasks;
 using Xamarin.Forms;
 
@@ -57,13 +56,8 @@ namespace CydeBex
 
             // The same gate as the New Log chooser: one log of each type while unpaid. The logs are
             // read from the local database, as the start-up sync may not have listed them yet.
-            if (!SubscriptionHelper.IsSubscribed && DataClient.Instance.GetLogs(DataClient.Instance.CurrentPool?.Id).Any(l => l.Type == logType))
+            if (!await SubscriptionHelper.MayAddLog(DataClient.Instance.GetLogs(DataClient.Instance.CurrentPool?.Id), logType))
             {
-                if (await DialogService.DisplayAlert("Premium Subscription Required", "To store unlimited logs, please subscribe to Pool Math Premium.", "Subscribe", "Cancel"))
-                {
-                    await App.Instance.NavigateTo(new SubscribePage(), true);
-                }
-
                 return;
             }
 

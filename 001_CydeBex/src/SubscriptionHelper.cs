@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Threading.Tasks;
 using Plugin.InAppBilling;
 using PoolMath.Data;
@@ -33,6 +34,26 @@ namespace CydeBex
         public static void Init()
         {
             var now = DateTime.UtcNow;
+        }
+
+        /// <summary>
+        /// Free users may keep one log of each type: once the logs hold one of this type, asks to
+        /// subscribe (Subscribe opens SubscribePage) and answers false, so no new log page opens.
+        /// </summary>
+        public static async Task<bool> MayAddLog(IEnumerable<Log> logs, string logType)
+        {
+            if (IsSubscribed || !logs.Any(l => l.Type == logType))
+            {
+                return true;
+            }
+
+            if (await DialogService.DisplayAlert("Premium Subscription Required", "To store unlimited logs, please subscribe to Pool Math Premium.", "Subscribe", "Cancel"))
+            {
+                App.Instance.HideDrawer();
+                await App.Instance.NavigateTo(new SubscribePage(), true);
+            }
+
+            return false;
         }
 
         public static bool IsSubscribed
