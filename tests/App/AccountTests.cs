@@ -33,7 +33,7 @@ namespace CydeBex.Tests.App
             using (var session = new AppSession())
             {
                 session.Api(HttpMethod.Post, "pools", new { type = "pool", name = "Lake", volume = 20000 });
-                var link = $"poolmathapp://login?userId={AppSession.UserId}&authToken={session.IssuedToken()}";
+                var link = session.SignInLink();
 
                 var screen = session.Start(link);
                 Assert.Contains("A link is asking to sign you in to Pool Math. Continue?", screen);
@@ -88,7 +88,7 @@ namespace CydeBex.Tests.App
 
                 Assert.Contains("picker \"Always Light\"", session.Do("pick Theme \"Always Light\""));
                 var settings = Path.Combine(session.DeviceFolder, "secure_storage", "secure_storage.txt");
-                Assert.True(AutomationTests.Until(() => File.ReadAllText(settings).Contains("\"AppTheme\":1,")));
+                Assert.True(AppSession.Until(() => File.ReadAllText(settings).Contains("\"AppTheme\":1,")));
             }
         }
 
@@ -108,7 +108,7 @@ namespace CydeBex.Tests.App
                 session.Do("tap \"Restore Subscription\"");
 
                 JToken body = null;
-                Assert.True(AutomationTests.Until(() => (body = session.Backend.SubscriptionCalls(AppSession.UserId).LastOrDefault(c => (string)c["route"] == "subscription")?["body"]) != null));
+                Assert.True(AppSession.Until(() => (body = session.Backend.SubscriptionCalls(AppSession.UserId).LastOrDefault(c => (string)c["route"] == "subscription")?["body"]) != null));
                 Assert.Equal(12, (int)body["type"]);
                 Assert.Equal(30, (int)body["days"]);
             }

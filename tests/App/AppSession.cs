@@ -5,6 +5,7 @@ using System.IO;
 using System.Net.Http;
 using System.Net.Http.Headers;
 using System.Text;
+using System.Threading;
 using System.Threading.Tasks;
 using Backend;
 using Newtonsoft.Json;
@@ -23,11 +24,18 @@ namespace CydeBex.Tests.App
 
         readonly string folder = Path.Combine(Path.GetTempPath(), "cydebex-test-" + Guid.NewGuid().ToString("N"));
         readonly HttpClient http = new HttpClient();
+        readonly string user, password, userId;
         string token;
         Process launcher;
 
-        public AppSession(int pageSize = 100)
+        /// <summary>
+        /// Api() calls the backend as this user (by default the demo user).
+        /// </summary>
+        public AppSession(int pageSize = 100, string user = "demo", string password = "demo-pass", string userId = UserId)
         {
+            this.user = user;
+            this.password = password;
+            this.userId = userId;
             Backend = BackendServer.Start(Path.Combine(AppContext.BaseDirectory, "users.example.json"), Path.Combine(folder, "data"), 0, pageSize);
         }
 
@@ -114,7 +122,7 @@ namespace CydeBex.Tests.App
         }
 
         /// <summary>
-        /// A call to the backend as the demo user, from outside the app.
+        /// A call to the backend as the session's user, from outside the app.
         /// </summary>
         public JToken Api(HttpMethod method, string path, object body = null)
         {
@@ -122,13 +130,13 @@ namespace CydeBex.Tests.App
             {
                 if (token == null)
                 {
-                    var auth = new { provider = "tfp", user = "demo", pwd = "demo-pass" };
+                    var auth = new { provider = "tfp", user, pwd = password };
                     var signIn = await http.PostAsync(Backend.Url + "/auth", new StringContent(JsonConvert.SerializeObject(auth), Encoding.UTF8, "application/json"));
                     token = (string)JObject.Parse(await signIn.Content.ReadAsStringAsync())["authorizations"][0]["token"];
                 }
 
                 var request = new HttpRequestMessage(method, Backend.Url + "/" + path);
-                request.Headers.Authorization = new AuthenticationHeaderValue("Basic", Convert.ToBase64String(Encoding.UTF8.GetBytes(UserId + ":" + token)));
+                request.Headers.Authorization = new AuthenticationHeaderValue("Basic", Convert.ToBase64String(Encoding.UTF8.GetBytes(userId + ":" + token)));
                 if (body is Dictionary<string, string> form)
                 {
                     request.Content = new FormUrlEncodedContent(form);
@@ -146,10 +154,27 @@ namespace CydeBex.Tests.App
 
         public JArray Pools() => (JArray)Api(HttpMethod.Post, "pools/list")["Results"];
 
-        public string IssuedToken()
+        string IssuedToken()
         {
             Api(HttpMethod.Post, "pools/list");
             return token;
+        }
+
+        /// <summary>
+        /// The sign-in link, as the website sends it, with a token issued to the session's user.
+        /// </summary>
+        public string SignInLink() => $"poolmathapp://login?userId={userId}&authToken={IssuedToken()}";
+
+        /// <summary>
+        /// Waits up to 10 s for what the app does in the background.
+        /// </summary>
+        public static bool Until(Func<bool> done)
+        {
+            for (int i = 0; i < 50 && !done(); i++)
+            {
+                Thread.Sleep(200);
+            }
+            return done();
         }
 
         public void Dispose()

@@ -1,11 +1,5 @@
-using System;
 using System.Net.Http;
-using System.Net.Http.Headers;
-using System.Text;
-using System.Threading;
 using Controller;
-using Newtonsoft.Json;
-using Newtonsoft.Json.Linq;
 using Xunit;
 
 namespace CydeBex.Tests.App
@@ -17,42 +11,21 @@ namespace CydeBex.Tests.App
         const string PumpId = "u-pump-0002";
 
         /// <summary>
-        /// A sign-in link for "pump", whose first pool the backend already holds.
+        /// A session whose backend calls are pump's, with pump's first pool on the backend.
         /// </summary>
-        static string PumpLink(AppSession session)
+        static AppSession PumpSession()
         {
-            using (var http = new HttpClient())
-            {
-                var auth = new StringContent(JsonConvert.SerializeObject(new { provider = "tfp", user = "pump", pwd = "pump-pass" }), Encoding.UTF8, "application/json");
-                var token = (string)JObject.Parse(http.PostAsync(session.Backend.Url + "/auth", auth).Result.Content.ReadAsStringAsync().Result)["authorizations"][0]["token"];
-                var pool = new HttpRequestMessage(HttpMethod.Post, session.Backend.Url + "/pools")
-                {
-                    Content = new StringContent(JsonConvert.SerializeObject(new { type = "pool", name = "Lake", volume = 20000 }), Encoding.UTF8, "application/json")
-                };
-                pool.Headers.Authorization = new AuthenticationHeaderValue("Basic", Convert.ToBase64String(Encoding.UTF8.GetBytes(PumpId + ":" + token)));
-                http.SendAsync(pool).Result.EnsureSuccessStatusCode();
-                return $"poolmathapp://login?userId={PumpId}&authToken={token}";
-            }
-        }
-
-        /// <summary>
-        /// Waits up to 10 s for what the app sent to arrive.
-        /// </summary>
-        internal static bool Until(Func<bool> done)
-        {
-            for (int i = 0; i < 50 && !done(); i++)
-            {
-                Thread.Sleep(200);
-            }
-            return done();
+            var session = new AppSession(user: "pump", password: "pump-pass", userId: PumpId);
+            session.Api(HttpMethod.Post, "pools", new { type = "pool", name = "Lake", volume = 20000 });
+            return session;
         }
 
         [Fact]
         public void LinkSignInOfPumpShowsAutomationInTheDrawer()
         {
-            using (var session = new AppSession())
+            using (var session = PumpSession())
             {
-                session.Start(PumpLink(session));
+                session.Start(session.SignInLink());
                 Assert.Contains("# Lake", session.Do("answer \"Sign In\""));
 
                 Assert.Contains("] Automation", session.Do("drawer"));
@@ -65,25 +38,25 @@ namespace CydeBex.Tests.App
             var controller = ControllerServer.Start();
             try
             {
-                using (var session = new AppSession())
+                using (var session = PumpSession())
                 {
                     var state = controller.State;
-                    session.Start(PumpLink(session));
+                    session.Start(session.SignInLink());
                     session.Do("answer \"Sign In\"");
                     session.Do("drawer");
                     session.Do("tap Automation");
 
                     var screen = session.Do("type \"http://controller.example\" " + controller.Url);
-                    Assert.True(Until(() => (screen = session.Do("screen")).Contains("slider 40")), screen);
+                    Assert.True(AppSession.Until(() => (screen = session.Do("screen")).Contains("slider 40")), screen);
                     Assert.Contains("40 %", screen);
 
                     session.Do("tap Spa");
-                    Assert.True(Until(() => state.HeaterState == 2));
+                    Assert.True(AppSession.Until(() => state.HeaterState == 2));
                     Assert.Contains("[8] button \"3\"", session.Do("screen"));
                     session.Do("tap 8");
-                    Assert.True(Until(() => state.PumpProgram == 3));
+                    Assert.True(AppSession.Until(() => state.PumpProgram == 3));
                     Assert.Contains("65 %", session.Do("pick 9 65"));
-                    Assert.True(Until(() => state.SwgPercent == 65));
+                    Assert.True(AppSession.Until(() => state.SwgPercent == 65));
                 }
             }
             finally
