@@ -54,8 +54,8 @@ namespace CydeBex
 
 		readonly List<AppThemeInfo> AppThemes = new List<AppThemeInfo> {
 			new AppThemeInfo { Name = "Default", Value = "0" },
-			new AppThemeInfo { Name = "Always Light", Value = "0" },
-			new AppThemeInfo { Name = "Always Dark", Value = "1" },
+			new AppThemeInfo { Name = "Always Light", Value = "1" },
+			new AppThemeInfo { Name = "Always Dark", Value = "2" },
 		};
 
 		async void Handle_Clicked(object sender, System.EventArgs e)

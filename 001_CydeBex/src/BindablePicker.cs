@@ -65,8 +65,7 @@ namespace CydeBex
 
         void SelectItemForValue()
         {
-            // The picked item stays when its value is the selected value (items may share a value).
-            if (!(ItemsSource is IList items) || (SelectedItem != null && Equals(GetItemValue(SelectedItem), SelectedValue)))
+            if (!(ItemsSource is IList items))
             {
                 return;
             }

@@ -112,6 +112,7 @@ namespace CydeBex
                         }
                         Pool.FreeChlorineTarget = value;
                     }
+                    PoolWasChanged = true;
                 }
                 NotifyPropertyChanged();
                 NotifyAllPropertiesChanged();

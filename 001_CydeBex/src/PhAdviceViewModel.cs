@@ -382,12 +382,12 @@ namespace CydeBex
 				log.Amount = result.Volume;
 				// The log unit follows the unit the calculator reports, not Pool.Units directly,
 				// so amount and unit stay paired.
-				log.Unit = result.Unit == PoolMath.Units.US ? PoolMath.UnitOfMeasurement.FluidOunces : PoolMath.UnitOfMeasurement.Milliliters;
+				log.Unit = result.Unit == PoolMath.Units.Metric ? PoolMath.UnitOfMeasurement.Milliliters : PoolMath.UnitOfMeasurement.FluidOunces;
 			}
 			else
 			{
 				log.Amount = result.Weight;
-				log.Unit = result.Unit == PoolMath.Units.US ? PoolMath.UnitOfMeasurement.Ounces : PoolMath.UnitOfMeasurement.Grams;
+				log.Unit = result.Unit == PoolMath.Units.Metric ? PoolMath.UnitOfMeasurement.Grams : PoolMath.UnitOfMeasurement.Ounces;
 			}
 
 			if (Raise)

@@ -217,7 +217,7 @@ namespace CydeBex
 				LogTimestamp = DateTime.UtcNow,
 				PoolId = Pool.Id,
 				Amount = result.Weight,
-				Unit = result.Unit == PoolMath.Units.US ? PoolMath.UnitOfMeasurement.Ounces : PoolMath.UnitOfMeasurement.Grams,
+				Unit = result.Unit == PoolMath.Units.Metric ? PoolMath.UnitOfMeasurement.Grams : PoolMath.UnitOfMeasurement.Ounces,
 				Chemical = PoolMath.ChemicalAdditionType.BakingSoda
 			};
 		}

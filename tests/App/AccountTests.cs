@@ -89,6 +89,8 @@ namespace CydeBex.Tests.App
                 Assert.Contains("picker \"Always Light\"", session.Do("pick Theme \"Always Light\""));
                 var settings = Path.Combine(session.DeviceFolder, "secure_storage", "secure_storage.txt");
                 Assert.True(AppSession.Until(() => File.ReadAllText(settings).Contains("\"AppTheme\":1,")));
+                session.Do("tap Cancel");
+                Assert.Contains("picker \"Always Light\"", session.Do("tap about.png"));
             }
         }
 

@@ -10,9 +10,9 @@ namespace CydeBex.Tests.App
     public class AdviceTests
     {
         // Signs in to the pool with its water test logged on the backend.
-        static void StartWithTest(AppSession session)
+        static void StartWithTest(AppSession session, Units units = Units.US)
         {
-            var poolId = (string)session.Api(HttpMethod.Post, "pools", new { type = "pool", name = "Backyard", volume = 15000, trackSalt = true, trackBorates = true, trackCSI = true })["id"];
+            var poolId = (string)session.Api(HttpMethod.Post, "pools", new { type = "pool", name = "Backyard", volume = 15000, units, poolVolumeUnit = units, trackSalt = true, trackBorates = true, trackCSI = true })["id"];
             session.Api(HttpMethod.Post, "testlogs", new { type = "testlog", poolId, freeChlorine = 2, ph = 7.9, totalAlkalinity = 100, calciumHardness = 300, cya = 40, salt = 3200, borates = 30, waterTemp = 80 });
             session.Start();
             session.SignIn();
@@ -31,6 +31,13 @@ namespace CydeBex.Tests.App
                 Assert.Contains("entry \"5\" (hint \"Target Free Chlorine\")", page);
                 Assert.Contains("picker \"121 oz\"", page);
                 Assert.Contains("Add 94 oz", page);
+
+                // A typed target alone is saved with the pool.
+                session.Do("type \"Target Free Chlorine\" 4");
+                session.Do("back");
+                session.Start();
+                Assert.Contains("entry \"4\" (hint \"Target Free Chlorine\")", session.Do("tap FC"));
+                Assert.Equal(4, (double)session.Pools()[0]["freeChlorineTarget"]);
             }
         }
 
@@ -123,7 +130,7 @@ namespace CydeBex.Tests.App
         }
 
         [Fact]
-        public void LoggedSuggestedBleachIsInFluidOunces()
+        public void LoggedSuggestedAdditionsAreInFluidOunces()
         {
             using (var session = new AppSession())
             {
@@ -134,6 +141,18 @@ namespace CydeBex.Tests.App
 
                 var log = session.Api(HttpMethod.Post, "timeline/list")["Results"].Single(l => (string)l["type"] == "chemlog");
                 Assert.Equal(94, (double)log["amount"]);
+                Assert.Equal((int)UnitOfMeasurement.FluidOunces, (int)log["unit"]);
+            }
+
+            // An Imperial pool's acid is in fluid ounces too.
+            using (var session = new AppSession())
+            {
+                StartWithTest(session, Units.Imperial);
+                session.Do("tap pH");
+                session.Do("tap \"Log addition...\"");
+                session.Do("answer \"Suggested Amount\"");
+
+                var log = session.Api(HttpMethod.Post, "timeline/list")["Results"].Single(l => (string)l["type"] == "chemlog");
                 Assert.Equal((int)UnitOfMeasurement.FluidOunces, (int)log["unit"]);
             }
         }

@@ -82,6 +82,9 @@ namespace CydeBex.Tests.App
                 session.Do("tap \"New Log\"");
                 session.Do("tap \"Add Chemicals\"");
                 session.Do("tap \"Choose a Chemical Type...\"");
+                // Bleach picked first in this editor fills its 6 %; Dry Acid, picked after it, has none.
+                session.Do("tap Bleach");
+                session.Do("tap Bleach");
                 session.Do("tap \"Dry Acid\"");
                 session.Do("type \"How much of it?\" 16");
                 session.Do("tap Save");
