@@ -238,13 +238,14 @@ namespace CydeBex
                             if (res != null)
                             {
                                 this.Log.Chemical = res.Value;
+
+                                // A chemical with no percent field saves none. Bleach percentage
+                                // defaults to the pool's stored bleach strength, polyquat to 60.
                                 if (!this.ShowPercent && !this.IsSWG)
                                 {
                                     this.Log.Percent = null;
                                 }
 
-                                // A chemical with no percent field saves none. Bleach percentage
-                                // defaults to the pool's stored bleach strength, polyquat to 60.
                                 if (this.Log.Chemical == ChemicalAdditionType.BleachByPurchasePercentage)
                                 {
                                     this.Log.Percent = this.Pool.BleachPercent;
