@@ -677,8 +677,8 @@ namespace PoolMath
             }
             else
             {
-                // ReplaceWater is also set when fromCH equals toCH, while the percentage stays -1.
-                result.ReplaceWater = true;
+                // Equal values need no change: ReplaceWater stays false and the percentage -1.
+                result.ReplaceWater = fromCH > toCH;
 
                 if (fromCH > toCH)
                 {
@@ -884,11 +884,10 @@ namespace PoolMath
             // hour; a heaterBtus of zero divides by zero.
             double poundsOfWater = gallons * 8.333;
             double hours = (toTempF - fromTempF) * poundsOfWater / heaterBtus;
-            double loss = 1.0 - heaterEfficiency;
 
-            // Inefficiency adds time proportionally. Example: 10 h at 0.8 efficiency gives 10 + 2
-            // = 12 h.
-            return TimeSpan.FromHours(hours + (hours * loss));
+            // Only the efficiency's share of the BTUs heats the water. Example: 10 h at 0.8
+            // efficiency gives 10 / 0.8 = 12.5 h.
+            return TimeSpan.FromHours(hours / heaterEfficiency);
         }
 
         public abstract class BaseCalculationResult

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 
 namespace PoolMath
 {
@@ -86,8 +87,8 @@ namespace PoolMath
         public string GetLine(TestLogImport item)
         {
             // Uses a 12-hour clock with an AM/PM marker, so an importer must parse "tt" back to
-            // keep times after noon.
-            string result = quote(item.Timestamp.ToString("yyyy-MM-dd hh:mm:ss tt"));
+            // keep times after noon; the invariant culture always writes the marker.
+            string result = quote(item.Timestamp.ToString("yyyy-MM-dd hh:mm:ss tt", CultureInfo.InvariantCulture));
             result += quote(item.FreeChlorine);
             result += quote(item.Ph);
             result += quote(item.TotalAlkalinity);
@@ -137,12 +138,12 @@ namespace PoolMath
         }
 
         /// <summary>
-        /// Embedded double quotes are not escaped, so a value that contains one breaks the field
+        /// Embedded double quotes are doubled, so a value that contains one keeps the field
         /// boundaries.
         /// </summary>
         private string quote(string val)
         {
-            return "\"" + val + "\",";
+            return "\"" + val.Replace("\"", "\"\"") + "\",";
         }
     }
 }

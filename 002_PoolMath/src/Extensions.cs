@@ -38,9 +38,9 @@ namespace PoolMath
 
         public static int EpochFromDateTime(this DateTime date)
         {
-            // Truncates toward zero and overflows int after 2038. Local-kind dates are subtracted
-            // without being converted to UTC.
-            return (int)(date - epochDate).TotalSeconds;
+            // Truncates toward zero and overflows int after 2038. Local-kind dates are converted
+            // to UTC first.
+            return (int)(date.ToUniversalTime() - epochDate).TotalSeconds;
         }
 
         public static DateTime DateTimeFromEpochMs(this long milliseconds)

@@ -62,9 +62,9 @@ namespace PoolMath
                 if (Delimiters.Contains(curr) && !inQuote)
                 {
                     // A delimiter right after a closing quote adds nothing, because closing the
-                    // quote already added the field. A delimiter at the very start adds nothing
-                    // either, so ",a" gives ["a"], while "a,,b" gives a null middle token.
-                    if(previousLoop != null && previousLoop != '"'){
+                    // quote already added the field. A delimiter at the very start adds a null
+                    // first token, so ",a" gives [null, "a"], as "a,,b" gives a null middle token.
+                    if(previousLoop != '"'){
                         addToken(currentToken);
                         currentToken = null;
                     }
@@ -74,10 +74,16 @@ namespace PoolMath
                 {
                     if (inQuote) // are we ending quotes
                     {
-                        // A quote next to another quote is text, not the end of the field.
+                        // A doubled quote is text, kept doubled for addToken and stepped over
+                        // whole, so the quote after it can still end the field.
                         bool isDoubleNext = next != null && next.Equals('"');
-                        bool isDoublePrevious = previousCurrent != null && previousCurrent.Equals('"');
-                        if (!isDoubleNext && !isDoublePrevious)
+                        if (isDoubleNext)
+                        {
+                            currentToken += "\"\"";
+                            i++;
+                            continue;
+                        }
+                        else
                         {
                             addToken(currentToken);
                             inQuote = false;

@@ -73,7 +73,7 @@ namespace PoolMath {
 			new FieldMappingDefinition("Brushed", typeof(double?), "brush", "brushed"),
 			new FieldMappingDefinition("Vacuumed", typeof(double?), "vac", "vacuumed"),
 			new FieldMappingDefinition("CleanedFilter", typeof(double?), "cleanedfilter", "filter"),
-			new FieldMappingDefinition("Notes", typeof(double?), "notes", "note", "observations", "desc", "description"),
+			new FieldMappingDefinition("Notes", typeof(string), "notes", "note", "observations", "desc", "description"),
 			new FieldMappingDefinition("PumpRunTime", typeof(double?), "pump", "runtime", "pumprun", "pumpruntime", "pumphours"),
 			new FieldMappingDefinition("SWGCellPercent", typeof(double?), "swgcell", "swgcellpercent", "swg"),
 			new FieldMappingDefinition("Type", typeof(string), "type", "action", "logtype", "what")

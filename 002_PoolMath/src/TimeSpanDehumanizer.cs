@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Text.RegularExpressions;
 using System.Linq;
 
@@ -47,8 +48,8 @@ namespace PoolMath
 				if (!string.IsNullOrEmpty(val) && !string.IsNullOrEmpty(unit))
 				{
 					double v = 0;
-					// Parsing uses the current culture, so the decimal separator follows it.
-					if (double.TryParse(val, out v))
+					// The pattern takes only '.' as the decimal point, so the invariant culture reads it.
+					if (double.TryParse(val, NumberStyles.Float, CultureInfo.InvariantCulture, out v))
 					{
 						if (minValues.Any(y => unit.Equals(y, StringComparison.CurrentCultureIgnoreCase)))
 						{

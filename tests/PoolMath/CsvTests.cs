@@ -24,12 +24,16 @@ namespace CydeBex.Tests.PoolMath
                 CombinedChlorine = 0.5, Salt = 3200, Borates = 50, WaterTemp = 82, Pressure = 12, FlowRate = 40,
                 SWGCellPercent = 35, CSI = -0.1, Backwashed = true, Brushed = true, Notes = "Clear, blue"
             };
-            var csv = exporter.GetHeader() + "\n" + exporter.GetLine(log) + "\n";
+            // A note ending in a quoted word keeps its quotes and its column.
+            var quoted = new TestLogImport { Timestamp = log.Timestamp, FreeChlorine = 3, Notes = "Said \"ok\"" };
+            var csv = exporter.GetHeader() + "\n" + exporter.GetLine(log) + "\n" + exporter.GetLine(quoted) + "\n";
 
             var result = await Import(csv);
 
             Assert.Empty(result.Failed);
-            var row = Assert.Single(result.Parsed);
+            Assert.Equal("Said \"ok\"", result.Parsed[1].Notes);
+            Assert.Equal(2, result.Parsed.Count);
+            var row = result.Parsed[0];
             Assert.Equal(log.Timestamp, row.Timestamp);
             Assert.Equal(4.5, row.FreeChlorine);
             Assert.Equal(7.6, row.Ph);
@@ -64,6 +68,8 @@ namespace CydeBex.Tests.PoolMath
             Assert.Equal(new[] { "a", "4.5", "x, \"y\" z" }, tokenizer.Tokenize("\"a\",4.5,\"x, \"\"y\"\" z\""));
             Assert.Equal(new[] { "a", null, "b" }, tokenizer.Tokenize("a,,b"));
             Assert.Equal(new[] { "a", "b" }, tokenizer.Tokenize("a\tb"));
+            Assert.Equal(new[] { null, "4.5" }, tokenizer.Tokenize(",4.5"));
+            Assert.Equal(new[] { "a\"", "b" }, tokenizer.Tokenize("\"a\"\"\",b"));
         }
     }
 }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using Newtonsoft.Json;
 using PoolMath;
@@ -80,6 +81,37 @@ namespace CydeBex.Tests.PoolMath
             Assert.Equal(TimeSpan.FromDays(8), TimeSpanDehumanizer.Dehumanize("1 week 1 day"));
             Assert.Equal(TimeSpan.FromMinutes(90), TimeSpanDehumanizer.Dehumanize("90"));
             Assert.Equal(TimeSpan.Zero, TimeSpanDehumanizer.Dehumanize("1.5"));
+
+            // A decimal point is read as one under a culture whose decimal separator is a comma.
+            var culture = CultureInfo.CurrentCulture;
+            try
+            {
+                CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+                Assert.Equal(TimeSpan.FromHours(1.5), TimeSpanDehumanizer.Dehumanize("1.5h"));
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
+        }
+
+        [Fact]
+        public void EpochFromDateTime_OfALocalTimeIsItsUtcSeconds()
+        {
+            var tz = Environment.GetEnvironmentVariable("TZ");
+            try
+            {
+                Environment.SetEnvironmentVariable("TZ", "America/New_York");
+                TimeZoneInfo.ClearCachedData();
+                // 19:00 in New York on 1 January 1970 is midnight UTC on the 2nd.
+                Assert.Equal(86400, new DateTime(1970, 1, 1, 19, 0, 0, DateTimeKind.Local).EpochFromDateTime());
+                Assert.Equal(86400, new DateTime(1970, 1, 2, 0, 0, 0, DateTimeKind.Utc).EpochFromDateTime());
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("TZ", tz);
+                TimeZoneInfo.ClearCachedData();
+            }
         }
 
         [Fact]
