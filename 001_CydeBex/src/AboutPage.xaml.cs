@@ -97,6 +97,10 @@ namespace CydeBex
 				else
 					await DialogService.DisplayAlert("No Subscription Found", "Sorry, We couldn't find a valid subscription to restore.", "OK");
 
+			} catch (Exception ex) {
+				// A failed restore is logged and shown, not left to escape this async void handler.
+				EventService.LogException (ex);
+				await DialogService.DisplayGenericNetworkErrorDialog ();
 			} finally {
 				// Runs even when the restore throws, so the HUD never stays on screen.
 				HudService.Dismiss ();

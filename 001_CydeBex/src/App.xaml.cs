@@ -136,12 +136,12 @@ namespace CydeBex
                                    "ios={APPCENTER_IOS_SECRET}",
                     types.ToArray());
 
-                // These ids are captured once, at construction. Crash reports attach these values
-                // even after a later sign-in or pool switch, and "?" stands for an unknown value.
-                var userId = AppSettings.Instance?.AuthUserId ?? "?";
-                var poolId = DataClient.Instance?.CurrentPool?.Id ?? "?";
+                // These ids are read when a crash report is made, so they follow a later sign-in
+                // or pool switch; "?" stands for an unknown value.
                 Crashes.GetErrorAttachments = (report) =>
                 {
+                    var userId = AppSettings.Instance?.AuthUserId ?? "?";
+                    var poolId = DataClient.Instance?.CurrentPool?.Id ?? "?";
                     return new[]
                     {
                         ErrorAttachmentLog.AttachmentWithText("UserId: " + userId, string.Empty),
@@ -261,8 +261,7 @@ namespace CydeBex
         {
             await DataClient.Instance.QuickLoadPools();
             // With no cached pools, the UI waits on a blocking sync behind the HUD. The loop
-            // repeats until a sync succeeds, the user is logged out, or an exception other than a
-            // 401 escapes.
+            // repeats until a sync succeeds or the user is logged out.
             if (!DataClient.Instance.Pools.Any())
             {
                 while (true)
@@ -296,22 +295,17 @@ namespace CydeBex
                         await DataClient.Instance.SyncDeletes();
                         break;
                     }
-                    catch (HttpRequestException ex)
+                    catch (HttpRequestException ex) when (ex.Message.Contains("401") && ex.Message.Contains("status"))
                     {
                         // A 401 is detected from the exception message text. It logs the user out
-                        // and leaves the loop, while any other HTTP error is rethrown and ends the
-                        // loop.
-                        if (ex.Message.Contains("401") && ex.Message.Contains("status"))
-                        {
-                            await App.Instance.Logout();
-                            break;
-                        }
-                        throw;
+                        // and ends loading, so no pool is set up over the login page.
+                        await App.Instance.Logout();
+                        return;
                     }
                     catch (Exception ex)
                     {
-                        // Any other failure is logged and shown as a network error, then the loop
-                        // retries the full sync.
+                        // Any other failure, a network or other HTTP error included, is logged and
+                        // shown as a network error, then the loop retries the full sync.
                         EventService.Log(ex, true);
                         await DialogService.DisplayGenericNetworkErrorDialog();
                     }

@@ -53,7 +53,7 @@ namespace CydeBex
 				this.Log = Activator.CreateInstance<TLog>();
 				if (typeof(TLog) == typeof(ChemicalLog))
 				{
-					var unit = ChemicalTypes.UnitsOfMeasurement.FirstOrDefault(u => u.Unit == Pool.Units);
+					var unit = ChemicalTypes.UnitsOfMeasurement.FirstOrDefault(u => u.Unit == Pool?.Units);
 					if ((unit != null) && (Log is ChemicalLog chemLog))
 					{
 						chemLog.Unit = unit.Value;
@@ -68,7 +68,7 @@ namespace CydeBex
 			}
 
 			if (string.IsNullOrEmpty(this.Log.PoolId))
-				this.Log.PoolId = this.Pool.Id;
+				this.Log.PoolId = this.Pool?.Id;
 
 			// Captures the state after defaults and PoolId are applied, so only user edits make
 			// the log dirty.

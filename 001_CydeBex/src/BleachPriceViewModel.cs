@@ -167,7 +167,7 @@ namespace CydeBex
                     new EnumItem<BleachVolumeUnit>()
                     {
                         Name = "L",
-                        Unit = PoolMath.Units.English,
+                        Unit = PoolMath.Units.Metric,
                         Value = BleachVolumeUnit.Liters,
                     }
                 };

@@ -161,13 +161,13 @@ namespace CydeBex
 
 		private double? Recalculate()
 		{
-			// Missing readings fall back to zero, except salt, which defaults to 1000; pH and
-			// borates never block the result, so a missing pH is computed as 0.
+			// Missing readings fall back to zero, except salt, which defaults to 1000; only borates
+			// and salt never block the result, so a missing pH requires input like the others.
 			var csi = PoolMath.Calculator.CalculateCSI(Ph ?? 0, (int)(TotalAlkalinity ?? 0), (int)(CalciumHardness ?? 0), (int)(Cya ?? 0), (int)(Salt ?? 1000), (int)(Borates ?? 0), (int)(WaterTemp ?? 0), SelectedWaterTempUnit);
 
 			// InputRequired is set after the calculation, so CSI must read it only after
 			// Recalculate returns, as it does.
-			InputRequired = !TotalAlkalinity.HasValue || !CalciumHardness.HasValue || !Cya.HasValue || !WaterTemp.HasValue;
+			InputRequired = !Ph.HasValue || !TotalAlkalinity.HasValue || !CalciumHardness.HasValue || !Cya.HasValue || !WaterTemp.HasValue;
 
 			// The bands are -0.6 or lower, -0.6 to -0.3, -0.3 to 0.3, 0.3 to 0.6, and 0.6 or
 			// higher; a boundary value goes to the band further from zero, so exactly 0.3 is High

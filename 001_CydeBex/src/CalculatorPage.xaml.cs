@@ -72,11 +72,14 @@ namespace CydeBex
         void Handle_TextChanged(object sender, TextChangedEventArgs e)
         {
             // Keeps only digits, the four operators and the decimal point; assigning the filtered
-            // text raises this handler again with the cleaned value.
+            // text raises this handler again with the cleaned value, which is shorter than the typed
+            // text, so neither call handles the removed character.
             var output = Regex.Replace(e.NewTextValue, "[^0-9+\\-*/.]+", "");
             if (e.NewTextValue != output)
             {
+                lastTextLen = e.NewTextValue.Length;
                 entry.Text = output;
+                return;
             }
 
             int newLen = entry.Text.Length;
@@ -107,8 +110,9 @@ namespace CydeBex
             if (ops.Contains(cmd))
             {
                 // display holds the previous result or the digits typed since the last operator,
-                // so an operator applies lastOp to it: 2, +, 3, = gives val 2 then 5.
-                var newNum = Double.Parse(display);
+                // so an operator applies lastOp to it: 2, +, 3, = gives val 2 then 5. Text that is
+                // no number, such as "." or "1.2.3", counts as 0.
+                Double.TryParse(display, out double newNum);
 
                 if (lastOp == "+")
                 {

@@ -92,9 +92,9 @@ namespace CydeBex
             }
             else
             {
-                // ct is dereferenced in the filter below before the null check further down runs.
+                // A chemical the lookup doesn't know is offered every unit, as no chemical is.
                 var ct = ChemicalTypes.GetChemicalAdditionType(this.Log.Chemical.Value);
-                var units = ChemicalTypes.UnitsOfMeasurement.Where(m => m.State == ct.State);
+                var units = ct == null ? ChemicalTypes.UnitsOfMeasurement : ChemicalTypes.UnitsOfMeasurement.Where(m => m.State == ct.State);
                 // ReplaceRange can push a unit change through the binding; the flag keeps that
                 // change out of the saved preference.
                 this.replacingUnits = true;

@@ -140,9 +140,8 @@ namespace CydeBex
             if (Pool is null)
                 return;
 
-            // LastCya stays null unless both the reading and its time exist; Overview is not
-            // null-checked here.
-            if (Pool.Overview.Cya.HasValue && Pool.Overview.LastCYA.HasValue)
+            // LastCya stays null unless the overview holds both the reading and its time.
+            if (Pool.Overview?.Cya.HasValue == true && Pool.Overview.LastCYA.HasValue)
                 LastCya = $"{Pool.Overview.Cya.Value:0} • {Pool.Overview.LastCYA.Humanize()}";
 
             if (Pool.SuggestedValues is object)

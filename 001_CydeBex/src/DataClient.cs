@@ -42,7 +42,7 @@ namespace CydeBex
         private static LocalDb _db;
         private static LocalDb db => _db ??= new LocalDb();
 
-        private static readonly ManualResetEventSlim poolLock = new ManualResetEventSlim(true);
+        private static readonly SemaphoreSlim poolLock = new SemaphoreSlim(1, 1);
 
         private Pool currentPool;
         public Pool CurrentPool
@@ -226,7 +226,7 @@ namespace CydeBex
         private async Task LockSafe(Func<Task> action)
         {
             // try to acquire a lock on the database
-            if (!poolLock.Wait(TimeSpan.FromSeconds(5)))
+            if (!await poolLock.WaitAsync(TimeSpan.FromSeconds(5)))
                 return; // skip this round
 
             try
@@ -235,7 +235,7 @@ namespace CydeBex
             }
             finally
             {
-                poolLock.Set();
+                poolLock.Release();
             }
         }
 

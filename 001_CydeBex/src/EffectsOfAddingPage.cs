@@ -153,7 +153,7 @@ namespace CydeBex
                 Placeholder = "Pounds",
                 HorizontalOptions = LayoutOptions.FillAndExpand,
                 Keyboard = Keyboard.Numeric,
-                AutomationId = "textSwgPercent",
+                AutomationId = "textSwgPounds",
             };
             textSwgPounds.SetBinding(HumbleEntry.ValueProperty, new Binding("SwgPounds", BindingMode.TwoWay));
             textSwgPounds.SetDynamicResource(VisualElement.StyleProperty, "entry");

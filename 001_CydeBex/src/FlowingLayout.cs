@@ -53,11 +53,6 @@ namespace CydeBex
 
                 sizeRequest = child.Measure(double.PositiveInfinity, double.PositiveInfinity, MeasureFlags.IncludeMargins);
 
-                // This child's height already joins the finished row before the wrap check, so a
-                // tall child that wraps adds its height to the row above and also starts the new
-                // row.
-                currentHeight = Math.Max(currentHeight, sizeRequest.Request.Height);
-
                 if (currentWidth + sizeRequest.Request.Width > widthConstraint)
                 {
                     height += currentHeight;
@@ -67,6 +62,10 @@ namespace CydeBex
                     currentHeight = 0;
                     currentWidth = 0;
                 }
+
+                // The child's height joins its own row, after the wrap check, so a tall child
+                // that wraps makes only the new row taller.
+                currentHeight = Math.Max(currentHeight, sizeRequest.Request.Height);
 
                 currentWidth += sizeRequest.Request.Width;
             }
@@ -103,14 +102,14 @@ namespace CydeBex
                 // same children as long as the given width matches.
                 var sizeRequest = child.Measure(double.PositiveInfinity, double.PositiveInfinity, MeasureFlags.IncludeMargins);
 
-                currentHeight = Math.Max(currentHeight, sizeRequest.Request.Height);
-
                 if (currentLeft + sizeRequest.Request.Width > width)
                 {
                     currentTop += currentHeight;
                     currentHeight = 0;
                     currentLeft = 0;
                 }
+
+                currentHeight = Math.Max(currentHeight, sizeRequest.Request.Height);
 
                 // Each child gets its own measured size with no stretching, placed from the
                 // top-left of the layout.

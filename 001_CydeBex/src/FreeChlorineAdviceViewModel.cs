@@ -191,17 +191,18 @@ namespace CydeBex
         public bool OutsideSuggestedRange => OutsideRecommendedRange || (HasIdealRange && OutsideIdealRange);
 
         /// <summary>
-        /// The recommended-range warning takes priority over the ideal-range warning.
+        /// The recommended-range warning takes priority over the ideal-range warning, which needs
+        /// an ideal range, as OutsideSuggestedRange does.
         /// </summary>
         public string SuggestedRangeWarningText => OutsideRecommendedRange
             ? TEXT_OUTSIDE_RECOMMENDED
-            : OutsideIdealRange
+            : HasIdealRange && OutsideIdealRange
                 ? TEXT_OUTSIDE_IDEAL
                 : string.Empty;
 
         public Color SuggestedRangeWarningColor => OutsideRecommendedRange
             ? StyleHelper.AlertRecommendedColor
-            : OutsideIdealRange
+            : HasIdealRange && OutsideIdealRange
                 ? StyleHelper.AlertIdealColor
                 : Color.Transparent;
 
@@ -485,11 +486,11 @@ namespace CydeBex
         /// </summary>
         public void LoadLastTestLogValues()
         {
-            if (Pool.Overview.FreeChlorine != null && Pool.Overview.LastFC != null)
+            if (Pool.Overview?.FreeChlorine != null && Pool.Overview.LastFC != null)
             {
                 LastFreeChlorine = $"{Pool.Overview.FreeChlorine.Value:0.0} • {Pool.Overview.LastFC.Value.Humanize()}";
             }
-            if (Pool.Overview.Cya != null && Pool.Overview.LastCYA != null)
+            if (Pool.Overview?.Cya != null && Pool.Overview.LastCYA != null)
             {
                 cya = Pool.Overview.Cya.Value;
                 LastCya = $"{Pool.Overview.Cya.Value:0} • {Pool.Overview.LastCYA.Value.Humanize()}";

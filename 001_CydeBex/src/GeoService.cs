@@ -21,6 +21,12 @@ namespace CydeBex
 
             var location = await Geolocation.GetLocationAsync(new GeolocationRequest(GeolocationAccuracy.Medium, TimeSpan.FromSeconds(10)));
 
+            // With no location fix there is no address, as with no placemark.
+            if (location == null)
+            {
+                return string.Empty;
+            }
+
             var placemarks = await Geocoding.GetPlacemarksAsync(location.Latitude, location.Longitude);
 
             var placemark = placemarks?.FirstOrDefault();
@@ -103,7 +109,7 @@ namespace CydeBex
 
             try
             {
-                var location = await Geolocation.GetLocationAsync(new GeolocationRequest(GeolocationAccuracy.Medium, TimeSpan.FromSeconds(10)));
+                var location = await Geolocation.GetLocationAsync(new GeolocationRequest(GeolocationAccuracy.Medium, timeout));
                 return Tuple.Create(location.Latitude, location.Longitude);
             }
             catch

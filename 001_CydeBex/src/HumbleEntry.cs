@@ -63,7 +63,9 @@ namespace CydeBex
                 else
                 {
                     this.Text = newStr;
-                    if (double.TryParse(mat.Value, out double k))
+                    // Either separator is the decimal point: it is read as the culture's own, never
+                    // as a thousands mark.
+                    if (double.TryParse(mat.Value.Replace(",", cultureDecimal).Replace(".", cultureDecimal), out double k))
                     {
                         // Only a changed number is pushed, so typing "2" then "2.0" sets Value
                         // once. If parsing fails, Value is left as it was.
@@ -100,7 +102,8 @@ namespace CydeBex
         }
 
         /// <summary>
-        /// set true by UpdateValue and reset to false by Value_Changed hook
+        /// set true by UpdateValue and reset to false by Value_Changed hook, or by UpdateValue
+        /// itself when the value did not change
         /// </summary>
         internal bool SkipUpdateTextOnNextValueChange { get; set; }
 
@@ -111,6 +114,7 @@ namespace CydeBex
             if (skipUpdateText)
                 this.SkipUpdateTextOnNextValueChange = true;
             this.SetValue(HumbleEntry.ValueProperty, newValue);
+            this.SkipUpdateTextOnNextValueChange = false;
         }
 
         public static void Value_Changed(BindableObject bindable, object oldValue, object newValue)
@@ -121,7 +125,11 @@ namespace CydeBex
             // A Value set from outside rewrites the text through UpdateText, which does not
             // validate it.
             if (!hEntry.SkipUpdateTextOnNextValueChange)
+            {
                 hEntry.UpdateText(newValue?.ToString() ?? string.Empty);
+                // The text now shows this value, so typing the earlier number again pushes it.
+                hEntry.prevValue = (double?)newValue;
+            }
             
             hEntry.SkipUpdateTextOnNextValueChange = false;
         }

@@ -38,7 +38,7 @@ namespace CydeBex
 
         /// <summary>
         /// Parsing runs off the UI thread and is not awaited, so the counts stay empty until it
-        /// finishes; a failure only shows an alert and leaves the stored json as set.
+        /// finishes; a failure only shows an alert and stores no json.
         /// </summary>
         public void BeginImport(Stream filestream)
         {
@@ -47,7 +47,6 @@ namespace CydeBex
                 try
                 {
                     var json = await DataBackupService.LoadAsync(filestream);
-                    this.json = json;
                     var version = PoolMath.Data.BackupLoader.DetermineVersion(json);
 
                     // Anything not identified as V1 is parsed as V2; a bad V2 file fails in
@@ -64,6 +63,10 @@ namespace CydeBex
                         ConfigCount = v2.Pools.Count.ToString();
                         LogsCount = v2.Logs.Count.ToString();
                     }
+
+                    // Kept for ImportCommand only once it parsed, so a file in an unrecognized
+                    // format is never sent.
+                    this.json = json;
                 }
                 catch (Exception e)
                 {
@@ -111,7 +114,7 @@ namespace CydeBex
                             
                             await DataClient.Instance.SyncPools();
                             await DataClient.Instance.SyncTimeline();
-                            await DataClient.Instance.SyncDeletes().ConfigureAwait(false);
+                            await DataClient.Instance.SyncDeletes();
                             
                             await DialogService.DisplayAlert("Import Complete!", "Your test log data has been imported!", "OK");
                         }

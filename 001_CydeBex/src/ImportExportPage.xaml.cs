@@ -30,10 +30,10 @@ namespace CydeBex
                    // A blank name stays blank rather than becoming just an extension.
                    if (string.IsNullOrWhiteSpace(textFilename.Text)) return;
 
-                   string extension = ".xslx";
+                   string extension = ".xlsx";
                    if(pickerFormat.SelectedIndex == 0)
                    {
-                       extension = ".xslx";
+                       extension = ".xlsx";
                    }
                    else if (pickerFormat.SelectedIndex == 1)
                    {

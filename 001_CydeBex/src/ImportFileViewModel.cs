@@ -180,6 +180,7 @@ namespace CydeBex
                         }
                         catch (Exception e)
                         {
+                            EventService.LogException(e, true);
                             await DialogService.DisplayAlert("Import Failed!", "Something went wrong, please try again!", "OK");
                         }
                         finally

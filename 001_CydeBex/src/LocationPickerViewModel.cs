@@ -14,8 +14,8 @@ namespace CydeBex
 	public class LocationPickerViewModel : BaseViewModel
 	{
 		/// <summary>
-		/// Set only by FindLocationCommand; stay null when the postcode is typed, and are passed
-		/// with the postcode to the weather lookup.
+		/// Set only by FindLocationCommand, after it sets the postcode; any change of the postcode
+		/// clears them. They are passed with the postcode to the weather lookup.
 		/// </summary>
 		private double? latitude;
 		private double? longitude;
@@ -39,6 +39,8 @@ namespace CydeBex
 			set
 			{
 				Pool.Zip = value;
+				latitude = null;
+				longitude = null;
 				NotifyPropertyChanged(nameof(Zip));
 			}
 		}

@@ -72,12 +72,13 @@ namespace CydeBex
         
 
         /// <summary>
-        /// Only the messaging subscription is released; the view model and Pools handlers stay
-        /// attached.
+        /// The messaging subscription and the shared Pools handler are released; the view model
+        /// handler stays attached.
         /// </summary>
         public void Dispose()
         {
             MessagingService.Unsubscribe(MessageType.SubscriptionChanged, this);
+            DataClient.Instance.Pools.CollectionChanged -= Pools_CollectionChanged;
         }
     }
 }

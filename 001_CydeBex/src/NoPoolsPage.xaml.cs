@@ -12,6 +12,13 @@ namespace CydeBex
             InitializeComponent();
         }
 
+        protected override void OnAppearing()
+        {
+            base.OnAppearing();
+            // Runs again when the page is shown again after OnDisappearing stopped it.
+            activityIndicator.IsRunning = true;
+        }
+
         protected override void OnDisappearing()
         {
             // The XAML starts the spinner, so it only stops here when the page is left.

@@ -1,6 +1,7 @@
 using Humanizer;
 using PoolMath.Data;
 using System;
+using System.Linq;
 using System.Runtime.CompilerServices;
 using Xamarin.Forms;
 
@@ -165,8 +166,7 @@ namespace CydeBex
 				}
 				targetDisplay.Text = minS + " ↔ " + maxS;
 
-				// Temperature never gets an alert icon. When Value is null the icon keeps whatever
-				// visibility it had last, because nothing here resets it.
+				// Temperature never gets an alert icon, and with no value the icon is hidden.
 				if (Value != null && Title != "TEMP") {
 					var val = Value.Value;
 					if (warningImage.Source is FontImageSource fis) {
@@ -199,6 +199,8 @@ namespace CydeBex
 						fis.Color = color;
 						warningImage.IsVisible = showAlert;
 					}
+				} else {
+					warningImage.IsVisible = false;
 				}
 
 			} else if (propertyName == TimeProperty.PropertyName) {
@@ -227,9 +229,9 @@ namespace CydeBex
 				targetDisplay.SetDynamicResource (Label.TextColorProperty, ChemicalColor);
 				targetLabel.SetDynamicResource (Label.TextColorProperty, ChemicalColor);
 				// The effect is added only once, so repeated colour changes don't stack duplicate
-				// effects on the outline.
+				// effects on the outline; each Resolve gives a new instance, so it is found by id.
 				var fx = Effect.Resolve ("CydeBex.RoundTheCornersEffect");
-				if (!outline.Effects.Contains (fx)) {
+				if (!outline.Effects.Any (e => e.ResolveId == fx.ResolveId)) {
 					outline.Effects.Add (fx);
 				}
 				RoundTheCornersEffect.SetBackgroundColorResource (outline, ChemicalColor);

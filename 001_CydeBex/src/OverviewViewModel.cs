@@ -101,8 +101,7 @@ namespace CydeBex
                 
                 // This mirrors the filtering in Alerts. With ideal alerts hidden, only Recommended
                 // entries count, and only if those are not hidden too. With ideal alerts shown,
-                // any non-None entry counts, even if Recommended alerts are hidden. In that case
-                // this can be true while Alerts holds no Recommended entry.
+                // Ideal entries count, and Recommended ones unless those are hidden.
                 if (Pool?.HideIdealRangeAlerts == true) {
                     if (Pool?.HideRecommendedRangeAlerts != true && list != null) {
                         if (list.Any(i => i.type == AlertType.Recommended)) {
@@ -111,7 +110,7 @@ namespace CydeBex
                     } 
                 }
                 else if (list != null) {
-                    if (list.Any(i => i.type != AlertType.None)) {
+                    if (list.Any(i => i.type == AlertType.Ideal || (i.type == AlertType.Recommended && Pool?.HideRecommendedRangeAlerts != true))) {
                         return true;
                     }
                 }                
@@ -294,16 +293,22 @@ namespace CydeBex
 
             get {
                 return BuildCommand(ref refreshCommand, async (s) => {
-                    // IsRefreshing drives the pull-to-refresh spinner. If a sync throws, the flag
-                    // is never reset to false.
+                    // IsRefreshing drives the pull-to-refresh spinner; it is reset even when a sync
+                    // throws.
                     IsRefreshing = true;                    
-                    // The syncs run one after another. Bindings are notified only after all three
-                    // finish.
-                    await DataClient.Instance.SyncOverview();
-                    await DataClient.Instance.SyncPools();
-                    await DataClient.Instance.SyncDeletes();
-                    NotifyAllPropertiesChanged();
-                    IsRefreshing = false;
+                    try
+                    {
+                        // The syncs run one after another. Bindings are notified only after all
+                        // three finish.
+                        await DataClient.Instance.SyncOverview();
+                        await DataClient.Instance.SyncPools();
+                        await DataClient.Instance.SyncDeletes();
+                        NotifyAllPropertiesChanged();
+                    }
+                    finally
+                    {
+                        IsRefreshing = false;
+                    }
                 });
             }
         }

@@ -300,21 +300,21 @@ namespace CydeBex
 			if (Pool == null)
 				return;
 
-			if (Pool.Overview.Ph != null && Pool.Overview.LastPH != null)
+			if (Pool.Overview?.Ph != null && Pool.Overview.LastPH != null)
 				LastPh = $"{Pool.Overview.Ph.Value:0.0}{" • "}{Pool.Overview.LastPH.Value.Humanize()}";
 
-			TotalAlkalinity = Pool.Overview.TotalAlkalinity;
+			TotalAlkalinity = Pool.Overview?.TotalAlkalinity;
 
 			// Assumes SuggestedValues is set; the null check for it only comes further down for
 			// the pH range text.
 			string lastTotalAlkalinity = "Target: " + Pool.SuggestedValues.TotalAlkalinityMin.ToString() + " - " + Pool.SuggestedValues.TotalAlkalinityMax.ToString();
 
-			if (Pool.Overview.TotalAlkalinity != null && Pool.Overview.LastTA != null)
+			if (Pool.Overview?.TotalAlkalinity != null && Pool.Overview.LastTA != null)
 				lastTotalAlkalinity += "   (" + Pool.Overview.TotalAlkalinity.Value.ToString("0") + " • " + Pool.Overview.LastTA.Value.Humanize() + ")";
 
 			LastTotalAlkalinity = lastTotalAlkalinity;
 
-			Borates = Pool.Overview.Borates;
+			Borates = Pool.Overview?.Borates;
 
 			string lastBorates = string.Empty;
 
@@ -323,7 +323,7 @@ namespace CydeBex
 			if (Pool.BoratesMin != null && Pool.BoratesMax != null)
 				lastBorates += $"Target: {Pool.BoratesMin.Value:0.0} ↔ {Pool.BoratesMax.Value:0.0}";
 
-			if (Pool.Overview.Borates != null && Pool.Overview.LastBorates != null)
+			if (Pool.Overview?.Borates != null && Pool.Overview.LastBorates != null)
 				lastBorates += "   (" + Pool.Overview.Borates.Value.ToString("0.0") + " • " + Pool.Overview.LastBorates.Humanize() + ")";
 
 			LastBorates = lastBorates;

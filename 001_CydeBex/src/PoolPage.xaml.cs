@@ -92,12 +92,15 @@ namespace CydeBex
                 // when volume is 0 or units are unchanged keeps a repeated event from converting
                 // twice.
                 var converted = Calculator.ConvertVolume(viewModel.Pool.Volume, prevVolumeUnits, viewModel.Pool.PoolVolumeUnit);
-                // Truncates toward zero, so small fractions are dropped on every conversion and
-                // converting back and forth can drift downward.
-                viewModel.Pool.Volume = (long)converted;
+                // Rounded to the nearest whole unit, so converting back and forth does not drift
+                // downward.
+                viewModel.Pool.Volume = (long)Math.Round(converted);
                 viewModel.NotifyPropertyChanged("Volume");
-                // Only advanced after a conversion, so a unit change made while volume is 0 leaves
-                // the old unit as the base for the next conversion.
+            }
+            // Advanced on every unit change, a volume of 0 included, so the next conversion starts
+            // from the unit the volume was entered in.
+            if (viewModel?.Pool != null)
+            {
                 prevVolumeUnits = viewModel.Pool.PoolVolumeUnit;
             }
         }

@@ -121,7 +121,7 @@ namespace CydeBex
 			if (Pool == null)
 				return;
 
-			if (Pool.Overview.Salt != null && Pool.Overview.LastSalt != null)
+			if (Pool.Overview?.Salt != null && Pool.Overview.LastSalt != null)
 				LastSalt = $"{Pool.Overview.Salt.Value:0}{" • "}{Pool.Overview.LastSalt.Value.Humanize()}";
 
 			// The null-coalescing fallbacks cannot be reached inside this branch since both bounds

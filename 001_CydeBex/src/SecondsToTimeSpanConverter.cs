@@ -24,9 +24,9 @@ namespace CydeBex
 
             var str = value.ToString();
             var lastChar = str.LastOrDefault();
-            // A string ending in a digit is returned unchanged, so text already shown as a number
-            // is not converted.
-            if (lastChar >= '0' && lastChar <= '9')
+            // Text ending in a digit is returned unchanged, so text already shown as a number is
+            // not converted; a numeric seconds value is.
+            if (value is string && lastChar >= '0' && lastChar <= '9')
             {
                 // Is a number so just return
                 return str;

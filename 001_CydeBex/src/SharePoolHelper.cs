@@ -65,13 +65,23 @@ namespace CydeBex
                     // The finally block dismisses the HUD even when SavePool throws; the exception
                     // still propagates and no link is shared.
                     HudService.ShowHud ( "Generating Link..." );
+                    Pool savedPool;
                     try
                     {
-                        await DataClient.Instance.SavePool ( pool );
+                        savedPool = await DataClient.Instance.SavePool ( pool );
                     }
                     finally
                     {
                         HudService.Dismiss ();
+                    }
+
+                    // SavePool gives null when the save failed: the flag is cleared, so a retry
+                    // saves again, and no link to an unsaved code is shared.
+                    if ( savedPool == null )
+                    {
+                        pool.ShareWithCode = false;
+                        await DialogService.DisplayGenericNetworkErrorDialog ();
+                        return;
                     }
                 }
 
@@ -184,9 +194,9 @@ namespace CydeBex
                                      ?.OrderByDescending ( l => l.LogTimestamp )
                                      ?.ToList ();
 
-                    // With no logs in range the method returns before sharing, which also drops
-                    // any overview text already built.
-                    if ( results == null || !results.Any () )
+                    // With no logs in range there is nothing to share unless the overview was
+                    // built, which is then shared alone.
+                    if ( !isOverview && ( results == null || !results.Any () ) )
                     {
                         return;
                     }

@@ -77,9 +77,9 @@ namespace CydeBex
         public static bool IsExpired(string key, TimeSpan window)
         {
             var lastTime = Get(key, DateTime.MinValue);
-            // True while now is no later than lastTime plus window. For example, a time stored at
-            // 10:00 with a one-hour window gives true until 11:00.
-            if (DateTime.UtcNow <= lastTime.Add(window))
+            // True once now is later than lastTime plus window. For example, a time stored at
+            // 10:00 with a one-hour window gives false until 11:00 and true after.
+            if (DateTime.UtcNow > lastTime.Add(window))
             {
                 return true;
             }

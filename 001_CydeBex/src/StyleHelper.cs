@@ -22,7 +22,7 @@ namespace CydeBex
         public static Color GetColor ( string key )
         {
             var res = App.Instance?.Resources;
-            return (Color)( res?[key] ?? Color.Transparent );
+            return res != null && res.TryGetValue ( key, out var value ) ? (Color)value : Color.Transparent;
         }
 
         /// <summary>

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Runtime.CompilerServices;
 using Xamarin.Forms;
 
@@ -36,10 +37,10 @@ namespace CydeBex
                 Content.BindingContext = Summary;
 
                 // Attach the rounded-corner effect to the outline only once; it is re-resolved on
-                // each Summary change, so the Contains check keeps repeated assignments from
-                // stacking copies.
+                // each Summary change as a new instance, so the check by its id keeps repeated
+                // assignments from stacking copies.
                 var effect = Effect.Resolve("CydeBex.RoundTheCornersEffect");
-                if (!outline.Effects.Contains(effect))
+                if (!outline.Effects.Any(e => e.ResolveId == effect.ResolveId))
                     outline.Effects.Add(effect);
 
                 RoundTheCornersEffect.SetBackgroundColorResource(outline, Summary.AccentColorResourceKey);

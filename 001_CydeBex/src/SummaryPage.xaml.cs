@@ -44,6 +44,11 @@ namespace CydeBex
         {
             base.OnAppearing();
             slButtons.ForceLayout();
+            // The first preset is applied once; a page that appears again keeps the user's range.
+            if (completedInitialLoad)
+            {
+                return;
+            }
             // The first load uses last season when the view model reports one and otherwise falls
             // back to last year.
             if (viewModel.HasLastSeason)
@@ -100,20 +105,20 @@ namespace CydeBex
             await LastYear();
         }
 
-        private void buttonThisYear_Clicked(object sender, EventArgs e)
+        private async void buttonThisYear_Clicked(object sender, EventArgs e)
         {
             var year = DateTime.Now.Year;
 
             // The end is set to 23:59:59.999 so readings taken during the whole last day are
             // included.
-            UpdateDateRange(new DateTime(year, 1, 1), new DateTime(year, 12, 31, 23, 59, 59, 999));
+            await UpdateDateRange(new DateTime(year, 1, 1), new DateTime(year, 12, 31, 23, 59, 59, 999));
             if (sender is Button senderButton)
             {
                 SelectButton(senderButton);
             }
         }
 
-        private void buttonLastMonth_Clicked(object sender, EventArgs e)
+        private async void buttonLastMonth_Clicked(object sender, EventArgs e)
         {
             var year = DateTime.Now.Year;
             // Wraps January back to December of the previous year, e.g. January 2024 becomes
@@ -126,7 +131,7 @@ namespace CydeBex
             }
 
             var lastDateOfMonth = DateTime.DaysInMonth(year, month);
-            UpdateDateRange(new DateTime(year, month, 1), new DateTime(year, month, lastDateOfMonth, 23, 59, 59, 999));
+            await UpdateDateRange(new DateTime(year, month, 1), new DateTime(year, month, lastDateOfMonth, 23, 59, 59, 999));
             if (sender is Button senderButton)
             {
                 SelectButton(senderButton);
@@ -187,12 +192,13 @@ namespace CydeBex
 
         /// <summary>
         /// Both pickers are set on the calling thread before the refresh starts. The refresh itself
-        /// runs through Task.Run.
+        /// runs through Task.Run. A picker whose date does not change raises no event, so its flag
+        /// is set only when the date changes.
         /// </summary>
         private Task UpdateDateRange(DateTime from, DateTime to)
         {
-            fromFromButton = true;
-            toFromButton = true;
+            fromFromButton = datePickerFrom.Date != from.Date;
+            toFromButton = datePickerTo.Date != to.Date;
             datePickerFrom.Date = from;
             datePickerTo.Date = to;
 

@@ -180,7 +180,7 @@ namespace CydeBex
 			if (Pool == null)
 				return;
 
-			if (Pool.Overview.TotalAlkalinity != null && Pool.Overview.LastTA != null)
+			if (Pool.Overview?.TotalAlkalinity != null && Pool.Overview.LastTA != null)
 				LastTotalAlkalinity = $"{Pool.Overview.TotalAlkalinity.Value:0}{" • "}{Pool.Overview.LastTA.Value.Humanize()}";
 
 			if (Pool.SuggestedValues != null)

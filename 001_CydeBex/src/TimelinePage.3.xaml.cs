@@ -73,16 +73,16 @@ namespace CydeBex
             results.Children.Add (CreateResultBox ("TA", "TotalAlkalinity", "0", "TotalAlkalinityAccentColor"));
             results.Children.Add (CreateResultBox ("CH", "CalciumHardness", "0", "CalciumHardnessAccentColor"));
             results.Children.Add (CreateResultBox ("CYA", "Cya", "0", "CyaAccentColor"));
-            results.Children.Add (CreateResultBox ("SALT", "Salt", "0", "SaltAccentColor", "BindingContext.ShowSalt"));
-            results.Children.Add (CreateResultBox ("BOR", "Borates", "0", "BoratesAccentColor", "BindingContext.ShowBorates"));
-            results.Children.Add (CreateResultBox ("TEMP", "WaterTemp", "0", "WaterTempAccentColor", "BindingContext.ShowWaterTemp"));
+            results.Children.Add (CreateResultBox ("SALT", "Salt", "0", "SaltAccentColor", viewModel.ShowSalt));
+            results.Children.Add (CreateResultBox ("BOR", "Borates", "0", "BoratesAccentColor", viewModel.ShowBorates));
+            results.Children.Add (CreateResultBox ("TEMP", "WaterTemp", "0", "WaterTempAccentColor", viewModel.ShowWaterTemp));
 
             var csiGrid = new Grid ();
             // The CSI box sits inside a grid so that two separate conditions apply: the grid hides
             // it when the pool does not track CSI, and the box itself hides on a null value or
             // ShowCSI.
             csiGrid.SetBinding (VisualElement.IsVisibleProperty, new Binding ("BindingContext.Pool.TrackCSI", source: this));
-            csiGrid.Children.Add (CreateResultBox ("CSI", "CSI", "0.00", "CsiAccentColor", "BindingContext.ShowCSI"));
+            csiGrid.Children.Add (CreateResultBox ("CSI", "CSI", "0.00", "CsiAccentColor", viewModel.ShowCSI));
             results.Children.Add (csiGrid);
 
             card.Children.Add (results);
@@ -103,7 +103,7 @@ namespace CydeBex
             return cell;
         }
 
-        TestResultBoxView CreateResultBox (string title, string path, string valueFormat, string colorKey, string showPath = null)
+        TestResultBoxView CreateResultBox (string title, string path, string valueFormat, string colorKey, bool? show = null)
         {
             var box = new TestResultBoxView {
                 HeightRequest = 64,
@@ -113,10 +113,10 @@ namespace CydeBex
             box.SetBinding (TestResultBoxView.ValueProperty, new Binding (path));
             box.SetValue (TestResultBoxView.ValueFormatProperty, valueFormat);
 
-            // For optional rows the converter parameter is itself a Binding against the page, so
-            // the box's visibility can also depend on a page-level flag; without a showPath the
-            // parameter is null and only the reading's own value decides.
-            object converterParameter = showPath == null ? null : new Binding (showPath, source: this);
+            // For optional rows the converter parameter is the page's flag as the cell is built
+            // (false hides the box whatever the reading); without a flag the parameter is null
+            // and only the reading's own value decides.
+            object converterParameter = show;
             box.SetBinding (VisualElement.IsVisibleProperty,
                             new Binding (path,
                                          converter: FindConverter ("NullableDoubleToBoolConverter"),

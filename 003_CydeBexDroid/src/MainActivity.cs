@@ -76,11 +76,17 @@ namespace CydeBex.Droid
                     try {
                         var uri = new Uri(Intent.Data.ToString());
                         App.Instance.ExternalLogin(uri);
-                    } catch { }
+                    } catch (System.Exception ex) {
+                        // Logged, and the link is kept so a later resume tries it again.
+                        EventService.LogException(ex);
+                        return;
+                    }
                 }
             }
 
             HandleImportsAndShortcuts(Intent);
+            // The link or shortcut is handled once; a later resume must not repeat it.
+            Intent = new Intent();
         }
 
         void HandleShortcuts(string data)

@@ -127,6 +127,19 @@ namespace CydeBex.Tests.App
                 // 7.9 - 11.677 + log 300 + log 77.64 - 0.4459 (ionic strength 0.0598) - 1412.5 / 299.15 + 4.7375 = 0.16
                 Assert.Contains("0.16", session.Do("tap CSI"));
             }
+
+            // With no pH reading, CSI asks for it instead of working with a pH of 0.
+            using (var session = new AppSession())
+            {
+                var poolId = (string)session.Api(HttpMethod.Post, "pools", new { type = "pool", name = "Backyard", volume = 15000, trackCSI = true })["id"];
+                session.Api(HttpMethod.Post, "testlogs", new { type = "testlog", poolId, totalAlkalinity = 100, calciumHardness = 300, cya = 40, waterTemp = 80 });
+                session.Start();
+                session.SignIn();
+
+                var page = session.Do("tap CSI");
+                Assert.Contains("To calculate CSI, pH, TA, CH, CYA, Temperature are required.", page);
+                Assert.DoesNotContain("Less than -0.6", page);
+            }
         }
 
         [Fact]

@@ -106,7 +106,8 @@ namespace CydeBex.Tests.App
                 session.SignIn();
                 session.Do("tap \"New Log\"");
                 session.Do("tap \"Log Test Results\"");
-                session.Do("type pH 7.5");
+                // A comma is read as the decimal point too.
+                session.Do("type pH 7,5");
                 session.Do("type \"Total Alkalinity\" 80");
                 session.Do("type \"Calcium Hardness\" 350");
                 session.Do("type CYA 40");

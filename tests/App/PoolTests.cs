@@ -1,6 +1,9 @@
 using System;
+using System.IO;
 using System.Linq;
 using System.Net.Http;
+using AndroidHost;
+using Newtonsoft.Json.Linq;
 using Xunit;
 
 namespace CydeBex.Tests.App
@@ -65,6 +68,61 @@ namespace CydeBex.Tests.App
                 var pool = Assert.Single(session.Pools());
                 Assert.Equal(56781, (long)pool["volume"]);
                 Assert.Equal(1, (int)pool["poolVolumeUnit"]);
+
+                // A unit picked while the volume is 0 is the one the next volume converts from.
+                session.Do("tap Settings");
+                session.Do("type \"Pool Volume\" 0");
+                session.Do("pick \"Pool Volume\" Gallons");
+                session.Do("type \"Pool Volume\" 1000");
+                // 1000 US gallons * 3.78541 = 3785 liters
+                Assert.Contains("entry \"3785\"", session.Do("pick \"Pool Volume\" Liters"));
+            }
+        }
+
+        [Fact]
+        public void FirstSyncRefusedOrUnreachableShowsTheLoginOrTheNetworkError()
+        {
+            using (var session = new AppSession())
+            {
+                session.Start();
+                Assert.Contains("Configure a Pool!", session.SignIn());
+                session.Quit();
+
+                // The stored token is one the backend refuses: the start signs out to the login.
+                var settings = new DeviceStore(Path.Combine(session.DeviceFolder, "secure_storage", "secure_storage.txt"));
+                var stored = JObject.Parse(settings.Get("com.cydebex.poolmath.2"));
+                stored["AuthToken"] = "refused";
+                settings.Set("com.cydebex.poolmath.2", stored.ToString());
+                var screen = session.Start();
+                Assert.Contains("button \"Sign In\"", screen);
+                Assert.DoesNotContain("Configure a Pool!", screen);
+
+                // With the server gone, the start shows the network error and tries again.
+                session.SignIn();
+                session.Quit();
+                session.Backend.StopAsync().Wait();
+                Assert.Contains("== alert: Did your phone go swimming? ==", session.Start());
+                Assert.Contains("== alert: Did your phone go swimming? ==", session.Do("answer OK"));
+            }
+        }
+
+        [Fact]
+        public void OverviewSharesWithoutLogsAndFailsWithoutTheServer()
+        {
+            using (var session = new AppSession())
+            {
+                session.StartWithPool();
+
+                // No log is recent: the overview alone is shared.
+                session.Do("tap Share");
+                Assert.Contains("(share sheet: ", session.Do("answer \"Overview + Recent Logs\""));
+
+                // With the server gone, no link to an unsaved share code is shared.
+                session.Backend.StopAsync().Wait();
+                session.Do("tap Share");
+                var screen = session.Do("answer \"Share Link to My Pool\"");
+                Assert.Contains("== alert: Did your phone go swimming? ==", screen);
+                Assert.DoesNotContain("(share sheet: ", screen);
             }
         }
 
@@ -77,7 +135,7 @@ namespace CydeBex.Tests.App
                 var poolId = (string)session.Api(HttpMethod.Post, "pools", new { type = "pool", name = "Backyard", volume = 15000 })["id"];
                 for (int day = 1; day <= 5; day++)
                 {
-                    session.Api(HttpMethod.Post, "testlogs", new { type = "testlog", poolId, freeChlorine = day + 0.5, logTimestamp = new DateTime(2026, 6, day, 10, 0, 0, DateTimeKind.Utc) });
+                    session.Api(HttpMethod.Post, "testlogs", new { type = "testlog", poolId, freeChlorine = day + 0.5, salt = 3200, logTimestamp = new DateTime(2026, 6, day, 10, 0, 0, DateTimeKind.Utc) });
                 }
 
                 session.Start();
@@ -88,6 +146,8 @@ namespace CydeBex.Tests.App
                 {
                     Assert.Contains("FC · " + fc, logs);
                 }
+                // The pool does not track salt, so the cards show none.
+                Assert.DoesNotContain("SALT", logs);
             }
         }
 

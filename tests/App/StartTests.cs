@@ -30,6 +30,18 @@ namespace CydeBex.Tests.App
 
                 Assert.Contains("(the app is closed)", session.Do("tap Cancel"));
             }
+
+            // With no pool yet, the editor says so and closes the app.
+            using (var session = new AppSession())
+            {
+                session.Start();
+                session.SignIn();
+
+                var screen = session.Start("cydebex://shortcut/new-note-log");
+                Assert.Contains("# Notes", screen);
+                Assert.Contains("== alert: No Pools Found ==", screen);
+                Assert.Contains("(the app is closed)", session.Do("answer OK"));
+            }
         }
 
         [Fact]

@@ -25,6 +25,8 @@ namespace CydeBex.Tests.App
                 session.SignIn();
                 session.Do("drawer");
                 session.Do("tap Summary");
+                // The preset already shown sets no date, so the picks after it still count.
+                session.Do("tap \"LAST YEAR\"");
                 session.Do("pick 1 2020-06-01");
                 var june = session.Do("pick 2 2020-06-30");
 

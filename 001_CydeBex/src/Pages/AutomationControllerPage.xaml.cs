@@ -66,6 +66,13 @@ namespace CydeBex.Pages
                         viewModel.IsUpdatingFromInfo = true;
                         await Device.InvokeOnMainThreadAsync(() =>
                         {
+                            // Every button is reset first, as UpdateControllerHeater and
+                            // UpdateControllerPump do, so only the reported states are highlighted.
+                            foreach (Button b in heaterButtons)
+                                b.SetDynamicResource(VisualElement.BackgroundColorProperty, "SaltAccentColor");
+                            foreach (Button b in pumpButtons)
+                                b.SetDynamicResource(VisualElement.BackgroundColorProperty, "SaltAccentColor");
+
                             // A negative HeaterState leaves every heater button uncolored.
                             if (r.HeaterState >= 0)
                                 heaterButtons[r.HeaterState].BackgroundColor = StyleHelper.Accent;

@@ -111,9 +111,10 @@ namespace CydeBex.ViewModels
                 return null;
             }
 
-            // A new client is made on each call; BaseAddress is set only when the address parses
-            // as absolute, and SendToController builds a full URI either way.
-            HttpClient http = new HttpClient();
+            // A new client is made on each call and disposed at its end; BaseAddress is set only
+            // when the address parses as absolute, and SendToController builds a full URI either
+            // way.
+            using HttpClient http = new HttpClient();
             if (Uri.TryCreate(ControllerAddress, UriKind.Absolute, out Uri baseAddress))
             {
                 http.BaseAddress = baseAddress;

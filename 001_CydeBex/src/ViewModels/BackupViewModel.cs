@@ -102,6 +102,7 @@ namespace CydeBex.ViewModels
             catch (Exception error)
             {
                 EventService.Log(error, true);
+                System.IO.File.Delete(filename);
                 
                 await DialogService.DisplayGenericNetworkErrorDialog();
                 
@@ -189,8 +190,9 @@ namespace CydeBex.ViewModels
                 await fs.FlushAsync();
             }
 
-            // The file is reopened only after the writer's block has flushed the buffered rows.
-            using var fs2 = System.IO.File.OpenRead(filename);
+            // The file is reopened only after the writer's block has flushed the buffered rows, and
+            // is deleted when this stream closes.
+            using var fs2 = new FileStream(filename, FileMode.Open, FileAccess.Read, FileShare.Read, 4096, FileOptions.DeleteOnClose);
 
             await exportService.ExportAsync(fs2, "PoolMath-TestLogs-Export.csv", pool.Name + " Test Logs " + DateTime.Now.ToString("yyyy-MM-dd"), "text/csv");
 
