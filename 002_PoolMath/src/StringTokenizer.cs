@@ -53,6 +53,12 @@ namespace PoolMath
                 {
                     previousLoop = input[i - 1];
                 }
+                // get the last accepted//added current character when iterating
+                char? previousCurrent = null;
+                if (currentToken != null && currentToken.Length > 0)
+                {
+                    previousCurrent = currentToken[currentToken.Length - 1];
+                }
                 if (Delimiters.Contains(curr) && !inQuote)
                 {
                     // A delimiter right after a closing quote adds nothing, because closing the
@@ -77,11 +83,13 @@ namespace PoolMath
                             i++;
                             continue;
                         }
-
-                        addToken(currentToken);
-                        inQuote = false;
-                        currentToken = null;
-                        continue;
+                        else
+                        {
+                            addToken(currentToken);
+                            inQuote = false;
+                            currentToken = null;
+                            continue;
+                        }
                     }
                     else if (previousLoop == null || Delimiters.Contains(previousLoop.Value))
                     {
