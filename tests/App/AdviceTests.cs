@@ -155,6 +155,17 @@ namespace CydeBex.Tests.App
                 var log = session.Api(HttpMethod.Post, "timeline/list")["Results"].Single(l => (string)l["type"] == "chemlog");
                 Assert.Equal(94, (double)log["amount"]);
                 Assert.Equal((int)UnitOfMeasurement.FluidOunces, (int)log["unit"]);
+
+                // The acid that offsets borax is a volume too: 168 fl oz.
+                session.Do("back");
+                session.Do("tap BOR");
+                session.Do("type \"Target Borates\" 50");
+                session.Do("tap 5");
+                session.Do("answer \"Suggested Amount\"");
+
+                var acid = session.Api(HttpMethod.Post, "timeline/list")["Results"].Single(l => (int?)l["chemical"] == (int)ChemicalAdditionType.MuriaticAcid);
+                Assert.Equal(168, System.Math.Round((double)acid["amount"]));
+                Assert.Equal((int)UnitOfMeasurement.FluidOunces, (int)acid["unit"]);
             }
 
             // An Imperial pool's acid is in fluid ounces too.
