@@ -1,9 +1,0 @@
-using PoolMath;
-using System;
-using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
-
-namespace CydeBex {
-    public partial class TimelinePage : ContentPage, IDisposable {
-    }
-}
