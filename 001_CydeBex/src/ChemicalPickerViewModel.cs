@@ -109,8 +109,7 @@ namespace CydeBex
                     // so the handler must accept null.
                     cancelCommand = new Command(() =>
                     {
-                        var result = SelectedChemical?.Value;
-                        CompletedHandler?.Invoke(result);
+                        CompletedHandler?.Invoke(SelectedChemical?.Value);
                     });
                 }
                 return cancelCommand;

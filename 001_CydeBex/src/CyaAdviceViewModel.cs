@@ -51,7 +51,7 @@ namespace CydeBex
         /// calculated as 49.
         /// </summary>
         private PoolMath.Calculator.CyaCalculationResult Calculate() =>
-            PoolMath.Calculator.CalculateCya(Pool.CyaType, (int)CurrentValue.Value, (int)Target(), (double)PoolVolume, PoolVolumeUnit.Value, Pool.Units);
+            PoolMath.Calculator.CalculateCya(Pool.CyaType, (int)CurrentValue.Value, (int)Target(), PoolVolume, PoolVolumeUnit.Value, Pool.Units);
         #endregion
 
         #region Recommended Values

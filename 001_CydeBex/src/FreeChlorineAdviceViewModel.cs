@@ -57,7 +57,7 @@ namespace CydeBex
                 Pool.BleachPercent,
                 CurrentValue.GetValueOrDefault(),
                 Target(),
-                (double)PoolVolume,
+                PoolVolume,
                 PoolVolumeUnit.Value,
                 Pool.Units);
 

@@ -92,12 +92,10 @@ namespace CydeBex
                 return null;
             }
 
-            var gps = locations.Select((l) =>
+            return locations.Select((l) =>
             {
                 return new GpsCoordinates { Latitude = l.Latitude, Longitude = l.Longitude };
             }).FirstOrDefault();
-
-            return gps;
         }
 
         public static async Task<Tuple<double, double>> GetLocation(TimeSpan timeout)

@@ -170,7 +170,6 @@ namespace CydeBex
 				if (Value != null && Title != "TEMP") {
 					var val = Value.Value;
 					if (warningImage.Source is FontImageSource fis) {
-						var glyph = FontGlyphs.Alert;
 						var color = StyleHelper.AlertRecommendedColor;
 						var showAlert = false;
 						// Ideal-range check runs first so that a recommended-range breach below
@@ -195,7 +194,7 @@ namespace CydeBex
 								showAlert = true;
 							}
 						}
-						fis.Glyph = glyph;
+						fis.Glyph = FontGlyphs.Alert;
 						fis.Color = color;
 						warningImage.IsVisible = showAlert;
 					}

@@ -9,7 +9,7 @@ namespace CydeBex
 
         public OverviewPage()
         {
-            IconImageSource = (FileImageSource)ImageSource.FromFile("overview.png");
+            IconImageSource = ImageSource.FromFile("overview.png");
 
             InitializeComponent();
 

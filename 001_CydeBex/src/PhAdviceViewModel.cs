@@ -138,7 +138,7 @@ namespace CydeBex
 					Target(),
 					(int)TotalAlkalinity.GetValueOrDefault(),
 					(int)Borates.GetValueOrDefault(),
-					(double)PoolVolume,
+					PoolVolume,
 					PoolVolumeUnit.Value,
 					Pool.Units
 				);

@@ -76,7 +76,6 @@ namespace CydeBex
             if (poolChemistryTypePicker.SelectedItem == null)
                 return;
 
-            var selectedItem = poolChemistryTypePicker.SelectedItem as PoolMath.ChemicalTypes.EnumItem<PoolMath.PoolChemistryType>;
             // Don't do anything right now.
         }
 

@@ -26,7 +26,7 @@ namespace CydeBex
 		{
 			// Current and target salt are truncated to whole numbers; a missing current reading is
 			// treated as 0.
-			return PoolMath.Calculator.CalculateSalt((int)CurrentValue.GetValueOrDefault(), (int)Target(), (double)PoolVolume, PoolVolumeUnit.Value, Pool.Units);
+			return PoolMath.Calculator.CalculateSalt((int)CurrentValue.GetValueOrDefault(), (int)Target(), PoolVolume, PoolVolumeUnit.Value, Pool.Units);
 		}
 
 		#endregion Private Properties

@@ -216,49 +216,48 @@ namespace CydeBex
                             builder.AppendLine ( "Test Results", ts, LINE_LEN );
                             builder.Append ( new string ( '-', LINE_LEN ) );
                             builder.AppendLine ();
-                            var lineLen = LINE_LEN;
 
                             if ( t.FreeChlorine.HasValue )
                             {
-                                builder.AppendLine ( "  Free Chlorine:", t.FreeChlorine.Value.ToString ( "0.0" ), lineLen );
+                                builder.AppendLine ( "  Free Chlorine:", t.FreeChlorine.Value.ToString ( "0.0" ), LINE_LEN );
                             }
                             if ( t.CombinedChlorine.HasValue )
                             {
-                                builder.AppendLine ( "  Combined Chlorine:", t.CombinedChlorine.Value.ToString ( "0.0" ), lineLen );
+                                builder.AppendLine ( "  Combined Chlorine:", t.CombinedChlorine.Value.ToString ( "0.0" ), LINE_LEN );
                             }
                             if ( t.Ph.HasValue )
                             {
-                                builder.AppendLine ( "  pH:", t.Ph.Value.ToString ( "0.0" ), lineLen );
+                                builder.AppendLine ( "  pH:", t.Ph.Value.ToString ( "0.0" ), LINE_LEN );
                             }
                             if ( t.TotalAlkalinity.HasValue )
                             {
-                                builder.AppendLine ( "  Total Alkalinity:", t.TotalAlkalinity.Value.ToString ( "0" ), lineLen );
+                                builder.AppendLine ( "  Total Alkalinity:", t.TotalAlkalinity.Value.ToString ( "0" ), LINE_LEN );
                             }
                             if ( t.CalciumHardness.HasValue )
                             {
-                                builder.AppendLine ( "  Calcium Hardness:", t.CalciumHardness.Value.ToString ( "0" ), lineLen );
+                                builder.AppendLine ( "  Calcium Hardness:", t.CalciumHardness.Value.ToString ( "0" ), LINE_LEN );
                             }
                             if ( t.Cya.HasValue )
                             {
-                                builder.AppendLine ( "  CYA:", t.Cya.Value.ToString ( "0" ), lineLen );
+                                builder.AppendLine ( "  CYA:", t.Cya.Value.ToString ( "0" ), LINE_LEN );
                             }
                             if ( t.Salt.HasValue )
                             {
-                                builder.AppendLine ( "  Salt:", t.Salt.Value.ToString ( "0" ), lineLen );
+                                builder.AppendLine ( "  Salt:", t.Salt.Value.ToString ( "0" ), LINE_LEN );
                             }
                             if ( t.Borates.HasValue )
                             {
-                                builder.AppendLine ( "  Borates:", t.Borates.Value.ToString ( "0" ), lineLen );
+                                builder.AppendLine ( "  Borates:", t.Borates.Value.ToString ( "0" ), LINE_LEN );
                             }
                             if ( t.WaterTemp.HasValue )
                             {
-                                builder.AppendLine ( "  Temperature:", t.WaterTemp.Value.ToString ( "0" ) + "°" + ( t.WaterTempUnits == Units.Metric ? "C" : "F" ), lineLen );
+                                builder.AppendLine ( "  Temperature:", t.WaterTemp.Value.ToString ( "0" ) + "°" + ( t.WaterTempUnits == Units.Metric ? "C" : "F" ), LINE_LEN );
                             }
                             // CSI is the only log reading gated on a pool tracking setting; salt,
                             // borates and temperature always show when present.
                             if ( t.CSI.HasValue && pool.TrackCSI )
                             {
-                                builder.AppendLine ( " CSI:", t.CSI.Value.ToString ( "0.00" ), lineLen );
+                                builder.AppendLine ( " CSI:", t.CSI.Value.ToString ( "0.00" ), LINE_LEN );
                             }
 
                             builder.AppendLine ();

@@ -122,8 +122,7 @@ namespace CydeBex
                     // has to cope with no selection.
                     cancelCommand = new Command(() =>
                     {
-                        SwgModel swgModel = SelectedSwgModel;
-                        CompletedHandler?.Invoke(swgModel);
+                        CompletedHandler?.Invoke(SelectedSwgModel);
                     });
                 }
 

@@ -25,7 +25,7 @@ namespace CydeBex
 		{
 			// CurrentValue.Value throws if the current reading is null; the constructor sets it to
 			// 0 when no last value exists.
-			return PoolMath.Calculator.CalculateTotalAlkalinity((int)CurrentValue.Value, (int)Target(), (double)PoolVolume, PoolVolumeUnit.Value, Pool.Units);
+			return PoolMath.Calculator.CalculateTotalAlkalinity((int)CurrentValue.Value, (int)Target(), PoolVolume, PoolVolumeUnit.Value, Pool.Units);
 		}
 
 		#endregion Private Properties

@@ -170,7 +170,7 @@ namespace CydeBex
                 FontFamily = (string)Application.Current.Resources["IoniconsFontFamily"],
                 Glyph = FontGlyphs.Cancel
             };
-            ((Xamarin.Forms.Internals.IDynamicResourceHandler)closeGlyph).SetDynamicResource(FontImageSource.ColorProperty, "PrimaryTextColor");
+            closeGlyph.SetDynamicResource(FontImageSource.ColorProperty, "PrimaryTextColor");
 
             var closeImage = new Image
             {

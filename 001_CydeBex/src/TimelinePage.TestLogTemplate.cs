@@ -116,11 +116,10 @@ namespace CydeBex
             // For optional rows the converter parameter is the page's flag as the cell is built
             // (false hides the box whatever the reading); without a flag the parameter is null
             // and only the reading's own value decides.
-            object converterParameter = show;
             box.SetBinding (VisualElement.IsVisibleProperty,
                             new Binding (path,
                                          converter: FindConverter ("NullableDoubleToBoolConverter"),
-                                         converterParameter: converterParameter));
+                                         converterParameter: show));
             box.SetDynamicResource (TestResultBoxView.ChemicalColorProperty, colorKey);
             return box;
         }

@@ -175,8 +175,7 @@ namespace CydeBex.ViewModels
 
                 // Any network or JSON error is caught below and returns null, which callers read
                 // as not connected.
-                AutomationControllerResponse response = JsonConvert.DeserializeObject<AutomationControllerResponse>(await http.GetStringAsync(fullUri));
-                return response;
+                return JsonConvert.DeserializeObject<AutomationControllerResponse>(await http.GetStringAsync(fullUri));
             }
             catch (Exception e)
             {
