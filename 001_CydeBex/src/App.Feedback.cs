@@ -74,34 +74,34 @@ namespace CydeBex
         /// </summary>
         public static async void Shake()
         {
-            var mi = Application.Current.MainPage;
+            var page = Application.Current.MainPage;
 
             // Steps of 100 ms each go left, right, left and back to centre, about 400 ms in all.
             // Translation and rotation run together within each step.
             await Task.WhenAll<bool>(new Task<bool>[]
                 {
-                    mi.TranslateTo(-10, 0, 100),
-                    mi.RotateTo(-1, 100)
+                    page.TranslateTo(-10, 0, 100),
+                    page.RotateTo(-1, 100)
                 });
 
             await Task.WhenAll<bool>(new Task<bool>[]
                 {
-                    mi.TranslateTo(10, 0, 100),
-                    mi.RotateTo(1, 100)
+                    page.TranslateTo(10, 0, 100),
+                    page.RotateTo(1, 100)
                 });
 
             await Task.WhenAll<bool>(new Task<bool>[]
                 {
-                    mi.TranslateTo(-10, 0, 100),
-                    mi.RotateTo(-1, 100)
+                    page.TranslateTo(-10, 0, 100),
+                    page.RotateTo(-1, 100)
                 });
 
             // This last step returns the page to its origin, so the page is not left offset or
             // tilted.
             await Task.WhenAll<bool>(new Task<bool>[]
                 {
-                    mi.TranslateTo(0, 0, 100),
-                    mi.RotateTo(0, 100)
+                    page.TranslateTo(0, 0, 100),
+                    page.RotateTo(0, 100)
                 });
         }
 

@@ -104,10 +104,10 @@ namespace CydeBex
                 // Container count multiplies total volume, so two 1-gal jugs at $4 are treated as
                 // 256 oz at $4 total.
                 size *= this.Containers;
-                var lbs = PoolMath.Calculator.StandardizeChlorine(size, this.Percent.Value, unit);
-                // A zero size or zero percent makes lbs zero and the result infinite rather than
+                var pureChlorineMl = PoolMath.Calculator.StandardizeChlorine(size, this.Percent.Value, unit);
+                // A zero size or zero percent makes pureChlorineMl zero and the result infinite rather than
                 // null.
-                var res = this.Price.Value / lbs;
+                var res = this.Price.Value / pureChlorineMl;
 
                 if (this.SelectedUnit == BleachVolumeUnit.Ounces || this.SelectedUnit == BleachVolumeUnit.Gallons)
                 {

@@ -11,7 +11,7 @@ namespace CydeBex
 {
     public sealed class BoratesAdviceViewModel : BaseAdviceViewModel
     {
-        private ICommand logCyaChemicalCommand;
+        private ICommand logAcidChemicalCommand;
         public BoratesAdviceViewModel(double? lastValue, DateTime? lastTime)
             : base(lastValue, lastTime)
         {
@@ -74,7 +74,7 @@ namespace CydeBex
                 }
             }
         }
-        public FormattedString CyaVolume
+        public FormattedString AcidVolume
         {
             get
             {
@@ -85,7 +85,7 @@ namespace CydeBex
                     Tuple.Create<string, string, string>("by volume of 31.45% muriatic acid to compensate for the pH increase.", null, null));
             }
         }
-        public bool IsCyaVolumeVisible
+        public bool IsAcidVolumeVisible
         {
             get
             {
@@ -139,7 +139,7 @@ namespace CydeBex
         }
 
         protected override string[] AllPropertiesToNotify => new[] { nameof(Pool), nameof(Raise), nameof(Lower), nameof(NoChange),
-                    nameof(Volume), nameof(Weight), nameof(CyaVolume), nameof(BoratesType), nameof(IsCyaVolumeVisible), nameof(RecommendedText), nameof(IsAdditionVisible) };
+                    nameof(Volume), nameof(Weight), nameof(AcidVolume), nameof(BoratesType), nameof(IsAcidVolumeVisible), nameof(RecommendedText), nameof(IsAdditionVisible) };
 
         public void LoadLastTestLogValues()
         {
@@ -148,9 +148,7 @@ namespace CydeBex
                 return;
             }        
 
-            var val = LastValue;
-
-            if (val != null && LastTime != null)
+            if (LastValue != null && LastTime != null)
             {
                 LastBorates = $"{LastValue.Value:0} • {LastTime.Value.Humanize()}";
             }
@@ -183,7 +181,7 @@ namespace CydeBex
             };
             return log;
         }
-        private ChemicalLog GetCyaChemicalLog()
+        private ChemicalLog GetAcidChemicalLog()
         {
             var rsp = Calculate();
             var log = new ChemicalLog
@@ -197,15 +195,15 @@ namespace CydeBex
             return log;
         }
 
-        public ICommand LogCyaChemicalCommand
+        public ICommand LogAcidChemicalCommand
         {
             get
             {
-                if (logCyaChemicalCommand == null)
+                if (logAcidChemicalCommand == null)
                 {
-                    logCyaChemicalCommand = new AsyncCommand(async () =>
+                    logAcidChemicalCommand = new AsyncCommand(async () =>
                     {
-                        var log = GetCyaChemicalLog();
+                        var log = GetAcidChemicalLog();
                         // Unlike the base log command, the suggested acid amount is saved only
                         // when it is picked explicitly, with no busy indicator and no error
                         // handling.
@@ -222,7 +220,7 @@ namespace CydeBex
                         }
                     });
                 }
-                return logCyaChemicalCommand;
+                return logAcidChemicalCommand;
             }
         }
     }

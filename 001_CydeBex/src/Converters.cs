@@ -18,11 +18,11 @@ namespace CydeBex {
                 return GridLength.Auto;
             }
 
-            double percentage = -1;
+            double length = -1;
 
             // The parameter is parsed with the thread's current culture, not the culture argument.
-            if (parameter != null && double.TryParse(parameter.ToString(), out percentage)) {
-                return new GridLength(percentage, GridUnitType.Absolute);
+            if (parameter != null && double.TryParse(parameter.ToString(), out length)) {
+                return new GridLength(length, GridUnitType.Absolute);
             }
 
             return new GridLength(1, GridUnitType.Star);

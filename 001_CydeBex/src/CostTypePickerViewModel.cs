@@ -63,21 +63,21 @@ namespace CydeBex
                 var filtered = new List<CostTypeGroup>();
                 // Filtered results are sorted by group and item name, while the unfiltered list
                 // keeps the data's original order.
-                foreach(var chemGroup in CostTypeGroups.OrderBy(g => g.Name))
+                foreach(var costTypeGroup in CostTypeGroups.OrderBy(g => g.Name))
                 {
                     var items = new List<CostType>();
                     // A match on the category name keeps all of that category's types, in their
                     // original order.
-                    if (chemGroup.Name.ToLowerInvariant().Contains(filter))
+                    if (costTypeGroup.Name.ToLowerInvariant().Contains(filter))
                     {
-                        items.AddRange(chemGroup);
+                        items.AddRange(costTypeGroup);
                     }
                     else
                     {
-                        foreach (var chem in chemGroup.OrderBy(gi => gi.Name))
+                        foreach (var costType in costTypeGroup.OrderBy(gi => gi.Name))
                         {
-                            if (chem.Name.ToLowerInvariant().Contains(filter))
-                                items.Add(chem);
+                            if (costType.Name.ToLowerInvariant().Contains(filter))
+                                items.Add(costType);
                         }
                     }
 
@@ -85,7 +85,7 @@ namespace CydeBex
                     {
                         // Built from the category rather than the name so the header text comes
                         // from the same lookup as the unfiltered list.
-                        var group = new CostTypeGroup(chemGroup.Category, items);
+                        var group = new CostTypeGroup(costTypeGroup.Category, items);
                         filtered.Add(group);
                     }
                         
@@ -105,8 +105,7 @@ namespace CydeBex
                     cancelCommand = new Command(() =>
                     {
                         // Cancel passes the current selection, which may be null, to the handler.
-                        var result = SelectedCostType;
-                        CompletedHandler?.Invoke(result);
+                        CompletedHandler?.Invoke(SelectedCostType);
                     });
                 }
                 return cancelCommand;

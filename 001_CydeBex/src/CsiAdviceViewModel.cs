@@ -221,8 +221,8 @@ namespace CydeBex
 			var lastCsiLogId = Pool.Overview?.LastLogIdCSI;
 			if (!string.IsNullOrEmpty(lastCsiLogId))
 			{
-				var li = DataClient.Instance?.Logs?.FirstOrDefault(l => l.Id == lastCsiLogId);
-				if (li is TestLog testLog)
+				var lastCsiLog = DataClient.Instance?.Logs?.FirstOrDefault(l => l.Id == lastCsiLogId);
+				if (lastCsiLog is TestLog testLog)
 				{
 					if (testLog.WaterTempUnits.HasValue)
 					{

@@ -470,17 +470,17 @@ namespace CydeBex
         #endregion Database Sync
 
         #region Data Import & Export
-        internal async Task ImportLogs(List<Log> testLogs)
+        internal async Task ImportLogs(List<Log> logs)
         {
             var url = BuildUrl("backup/import/logs");
 
-            var json = JsonConvert.SerializeObject(testLogs);
+            var json = JsonConvert.SerializeObject(logs);
 
             var httpReq = new HttpRequestMessage(HttpMethod.Post, url) { Content = new StringContent(json, Encoding.Default, "application/json") };
 
             AddAuthHeader(httpReq);
 
-            EventService.Track(EventService.EventType.ImportLogs, new Dictionary<string, string> { { "Count", testLogs.Count.ToString() } });
+            EventService.Track(EventService.EventType.ImportLogs, new Dictionary<string, string> { { "Count", logs.Count.ToString() } });
 
             var bulkImportRes = await http.SendAsync(httpReq);
             bulkImportRes.EnsureSuccessStatusCode();

@@ -86,14 +86,14 @@ namespace CydeBex
             stackLayoutCard.Children.Add(textPercent);
 
             // The label showing the amount to add
-            var labelKey = new Label
+            var labelAmount = new Label
             {
                 Text = "Amount",
                 Margin = new Thickness(0, 10, 0, 0),
             };
-            labelKey.SetDynamicResource(VisualElement.StyleProperty, "labelKey");
-            labelKey.SetBinding(VisualElement.IsVisibleProperty, new Binding("IsSWG", converter: invertedBoolConverter));
-            stackLayoutCard.Children.Add(labelKey);
+            labelAmount.SetDynamicResource(VisualElement.StyleProperty, "labelKey");
+            labelAmount.SetBinding(VisualElement.IsVisibleProperty, new Binding("IsSWG", converter: invertedBoolConverter));
+            stackLayoutCard.Children.Add(labelAmount);
 
             // For most chemical additions, enter the amount here
             var gridValue = new Grid();
@@ -114,26 +114,26 @@ namespace CydeBex
             textAmount.SetDynamicResource(VisualElement.StyleProperty, "entry");
             gridValue.Children.Add(textAmount);
 
-            var gridPicker2 = new Grid();
-            Grid.SetColumn(gridPicker2, 1);
-            gridPicker2.SetDynamicResource(VisualElement.StyleProperty, "gridPicker");
+            var gridUnitPicker = new Grid();
+            Grid.SetColumn(gridUnitPicker, 1);
+            gridUnitPicker.SetDynamicResource(VisualElement.StyleProperty, "gridPicker");
 
             chemUnits = new BindablePicker();
             chemUnits.SetBinding(BindablePicker.ItemsSourceProperty, new Binding("ChemicalUnits"));
             chemUnits.SetBinding(BindablePicker.SelectedValueProperty, new Binding("SelectedUnitOfMeasurement", BindingMode.TwoWay));
             chemUnits.DisplayMemberPath = "Name";
             chemUnits.SelectedValuePath = "This";
-            gridPicker2.Children.Add(chemUnits);
+            gridUnitPicker.Children.Add(chemUnits);
 
             imageDropdownArrow = new Image();
             imageDropdownArrow.SetDynamicResource(VisualElement.StyleProperty, "imageDropdownArrow");
-            gridPicker2.Children.Add(imageDropdownArrow);
-            gridValue.Children.Add(gridPicker2);
+            gridUnitPicker.Children.Add(imageDropdownArrow);
+            gridValue.Children.Add(gridUnitPicker);
             stackLayoutCard.Children.Add(gridValue);
 
             // Salt water generator section
-            var g24hSwgSS = new StackLayout();
-            g24hSwgSS.SetBinding(VisualElement.IsVisibleProperty, new Binding("IsSWG"));
+            var stackLayoutSwg = new StackLayout();
+            stackLayoutSwg.SetBinding(VisualElement.IsVisibleProperty, new Binding("IsSWG"));
 
             var labelSwgOutput = new Label
             {
@@ -141,7 +141,7 @@ namespace CydeBex
                 Margin = new Thickness(0, 10, 0, 0),
             };
             labelSwgOutput.SetDynamicResource(VisualElement.StyleProperty, "labelKey");
-            g24hSwgSS.Children.Add(labelSwgOutput);
+            stackLayoutSwg.Children.Add(labelSwgOutput);
 
             var stackLayoutPounds = new StackLayout
             {
@@ -173,7 +173,7 @@ namespace CydeBex
             };
             buttonPickSwg.SetBinding(ImageButton.CommandProperty, "PickSwgCommand");
             stackLayoutPounds.Children.Add(buttonPickSwg);
-            g24hSwgSS.Children.Add(stackLayoutPounds);
+            stackLayoutSwg.Children.Add(stackLayoutPounds);
 
             var labelCalculate = new Label
             {
@@ -181,22 +181,22 @@ namespace CydeBex
                 Margin = new Thickness(0, 10, 0, 0),
             };
             labelCalculate.SetDynamicResource(VisualElement.StyleProperty, "labelKey");
-            g24hSwgSS.Children.Add(labelCalculate);
+            stackLayoutSwg.Children.Add(labelCalculate);
 
-            var gridPicker3 = new Grid();
-            gridPicker3.SetDynamicResource(VisualElement.StyleProperty, "gridPicker");
+            var gridCalculateForPicker = new Grid();
+            gridCalculateForPicker.SetDynamicResource(VisualElement.StyleProperty, "gridPicker");
 
-            var CalculateFors = new BindablePicker();
-            CalculateFors.SetBinding(BindablePicker.ItemsSourceProperty, new Binding("CalculateFors"));
-            CalculateFors.DisplayMemberPath = "Name";
-            CalculateFors.SelectedValuePath = "Value";
-            CalculateFors.SetBinding(BindablePicker.SelectedItemProperty, new Binding("SelectedSwgCalculateFor", BindingMode.TwoWay));
-            gridPicker3.Children.Add(CalculateFors);
+            var calculateForPicker = new BindablePicker();
+            calculateForPicker.SetBinding(BindablePicker.ItemsSourceProperty, new Binding("CalculateFors"));
+            calculateForPicker.DisplayMemberPath = "Name";
+            calculateForPicker.SelectedValuePath = "Value";
+            calculateForPicker.SetBinding(BindablePicker.SelectedItemProperty, new Binding("SelectedSwgCalculateFor", BindingMode.TwoWay));
+            gridCalculateForPicker.Children.Add(calculateForPicker);
 
-            Image imageDropdownArrow2 = new Image();
-            imageDropdownArrow2.SetDynamicResource(VisualElement.StyleProperty, "imageDropdownArrow");
-            gridPicker3.Children.Add(imageDropdownArrow2);
-            g24hSwgSS.Children.Add(gridPicker3);
+            Image imageCalculateForArrow = new Image();
+            imageCalculateForArrow.SetDynamicResource(VisualElement.StyleProperty, "imageDropdownArrow");
+            gridCalculateForPicker.Children.Add(imageCalculateForArrow);
+            stackLayoutSwg.Children.Add(gridCalculateForPicker);
 
             // SWG Percent
             var stackLayoutSwgPercent = new StackLayout();
@@ -220,7 +220,7 @@ namespace CydeBex
             textSwgPercent.SetBinding(HumbleEntry.ValueProperty, new Binding("SwgPercent", BindingMode.TwoWay));
             textSwgPercent.SetDynamicResource(VisualElement.StyleProperty, "entry");
             stackLayoutSwgPercent.Children.Add(textSwgPercent);
-            g24hSwgSS.Children.Add(stackLayoutSwgPercent);
+            stackLayoutSwg.Children.Add(stackLayoutSwgPercent);
 
             // SWG Time
             var stackLayoutSwgTime = new StackLayout();
@@ -244,7 +244,7 @@ namespace CydeBex
             textSwgTime.SetBinding(HumbleEntry.ValueProperty, new Binding("SwgTime", BindingMode.TwoWay));
             textSwgTime.SetDynamicResource(VisualElement.StyleProperty, "entry");
             stackLayoutSwgTime.Children.Add(textSwgTime);
-            g24hSwgSS.Children.Add(stackLayoutSwgTime);
+            stackLayoutSwg.Children.Add(stackLayoutSwgTime);
 
             // SWG Fc
             var stackLayoutSwgFc = new StackLayout();
@@ -259,7 +259,7 @@ namespace CydeBex
             labelSwgFc.SetBinding(VisualElement.IsVisibleProperty, "IsSWG");
             stackLayoutSwgFc.Children.Add(labelSwgFc);
 
-            var hsPpm = new StackLayout
+            var stackLayoutPpm = new StackLayout
             {
                 Orientation = StackOrientation.Horizontal,
             };
@@ -273,7 +273,7 @@ namespace CydeBex
             };
             textSwgFc.SetBinding(HumbleEntry.ValueProperty, new Binding("SwgFc", BindingMode.TwoWay));
             textSwgFc.SetDynamicResource(VisualElement.StyleProperty, "entry");
-            hsPpm.Children.Add(textSwgFc);
+            stackLayoutPpm.Children.Add(textSwgFc);
 
             var labelPpm = new Label
             {
@@ -283,12 +283,12 @@ namespace CydeBex
                 VerticalTextAlignment = TextAlignment.Center,
             };
             labelPpm.SetDynamicResource(VisualElement.StyleProperty, "labelValue");
-            hsPpm.Children.Add(labelPpm);
+            stackLayoutPpm.Children.Add(labelPpm);
 
-            stackLayoutSwgFc.Children.Add(hsPpm);
-            g24hSwgSS.Children.Add(stackLayoutSwgFc);
+            stackLayoutSwgFc.Children.Add(stackLayoutPpm);
+            stackLayoutSwg.Children.Add(stackLayoutSwgFc);
 
-            stackLayoutCard.Children.Add(g24hSwgSS);
+            stackLayoutCard.Children.Add(stackLayoutSwg);
             stackLayoutContainer.Children.Add(stackLayoutCard);
 
             var stackLayoutEffectsCard = new StackLayout();
@@ -306,9 +306,7 @@ namespace CydeBex
             MainRepeater.SetBinding(Repeater.ItemsSourceProperty, new Binding("Effects"));
 
             // Each effect row shows the effect's FormattedText.
-            var dataTemplate = CreateEffectTemplate();
-
-            MainRepeater.SetValue(Repeater.ItemTemplateProperty, dataTemplate);
+            MainRepeater.SetValue(Repeater.ItemTemplateProperty, CreateEffectTemplate());
 
             stackLayoutEffectsCard.Children.Add(MainRepeater);
 
@@ -336,12 +334,12 @@ namespace CydeBex
             labelNoEffects.SetDynamicResource(VisualElement.StyleProperty, "labelTitle");
             stackLayoutNoEffectsCard.Children.Add(labelNoEffects);
 
-            Label labelDirection = new Label
+            Label labelNoChanges = new Label
             {
                 Text = "No significant changes to the water chemistry.",
             };
-            labelDirection.SetDynamicResource(VisualElement.StyleProperty, "labelValue");
-            stackLayoutNoEffectsCard.Children.Add(labelDirection);
+            labelNoChanges.SetDynamicResource(VisualElement.StyleProperty, "labelValue");
+            stackLayoutNoEffectsCard.Children.Add(labelNoChanges);
 
             stackLayoutContainer.Children.Add(stackLayoutNoEffectsCard);
 

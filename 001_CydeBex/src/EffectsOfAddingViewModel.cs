@@ -450,9 +450,9 @@ namespace CydeBex
                     // Reads as "Raise FC by 1.5", with the level abbreviation tinted by its
                     // level-type colour and the amount shown to one decimal.
                     formattedString.Spans.Add(new Span {Text = Effect.Raise ? "Raise " : "Lower ", FontSize = fontSize, TextColor = (Color)defaultColor});
-                    var span1 = new Span {Text = Effect.Type.Abbreviation, FontAttributes = FontAttributes.Bold, FontSize = fontSize};
-                    span1.SetDynamicResource(Span.TextColorProperty, StyleHelper.ColorForLevelType(Effect.Type.Value));
-                    formattedString.Spans.Add(span1);
+                    var abbreviationSpan = new Span {Text = Effect.Type.Abbreviation, FontAttributes = FontAttributes.Bold, FontSize = fontSize};
+                    abbreviationSpan.SetDynamicResource(Span.TextColorProperty, StyleHelper.ColorForLevelType(Effect.Type.Value));
+                    formattedString.Spans.Add(abbreviationSpan);
                     formattedString.Spans.Add(new Span {Text = " by ", FontSize = fontSize, TextColor = (Color)defaultColor});
                     formattedString.Spans.Add(new Span {Text = $"{Effect.Amount:0.0}", FontAttributes = FontAttributes.Italic, FontSize = fontSize, TextColor = (Color)defaultColor});
                 }

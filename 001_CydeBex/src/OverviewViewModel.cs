@@ -61,7 +61,7 @@ namespace CydeBex
         #region Alerts
 
         // Does not take into account user preferences for pool (e.g. hide alerts in whatever range)
-        static AlertType HasAlertLevel(double? lastValue, double? min, double? max, double? idealMin, double? idealMax) {
+        static AlertType GetAlertLevel(double? lastValue, double? min, double? max, double? idealMin, double? idealMax) {
 
             // A missing reading never raises an alert, whatever limits are set.
             if (lastValue == null) {
@@ -130,23 +130,23 @@ namespace CydeBex
             }
 
             var list = new List<(string name, Color bgColor, AlertType type)> {
-                ("FC", StyleHelper.GetColorForLevelType(PoolMath.ChemicalLevelType.FC), HasAlertLevel(Overview?.FreeChlorine, Pool.SuggestedValues.FreeChlorineMin, Pool.SuggestedValues.FreeChlorineMax, Pool.SuggestedValues.FreeCholorineIdealMin, Pool.SuggestedValues.FreeCholorineIdealMax)),
-                ("pH", StyleHelper.GetColorForLevelType(PoolMath.ChemicalLevelType.Ph), HasAlertLevel(Overview?.Ph, Pool.SuggestedValues.PhMin, Pool.SuggestedValues.PhMax, Pool.SuggestedValues.PhIdealMin, Pool.SuggestedValues.PhIdealMax)),
-                ("TA", StyleHelper.GetColorForLevelType(PoolMath.ChemicalLevelType.TA), HasAlertLevel(Overview?.TotalAlkalinity, Pool.SuggestedValues.TotalAlkalinityMin, Pool.SuggestedValues.TotalAlkalinityMax, Pool.SuggestedValues.TotalAlkalinityIdealMin, Pool.SuggestedValues.TotalAlkalinityIdealMax)),
-                ("CYA", StyleHelper.GetColorForLevelType(PoolMath.ChemicalLevelType.CYA), HasAlertLevel(Overview?.Cya, Pool.SuggestedValues.CyaMin, Pool.SuggestedValues.CyaMax, Pool.SuggestedValues.CyaIdealMin, Pool.SuggestedValues.CyaIdealMax)),
-                ("CH", StyleHelper.GetColorForLevelType(PoolMath.ChemicalLevelType.CH), HasAlertLevel(Overview?.CalciumHardness, Pool.SuggestedValues.CalciumHardnessMin, Pool.SuggestedValues.CalciumHardnessMax, Pool.SuggestedValues.CalciumHardnessIdealMin, Pool.SuggestedValues.CalciumHardnessIdealMax))
+                ("FC", StyleHelper.GetColorForLevelType(PoolMath.ChemicalLevelType.FC), GetAlertLevel(Overview?.FreeChlorine, Pool.SuggestedValues.FreeChlorineMin, Pool.SuggestedValues.FreeChlorineMax, Pool.SuggestedValues.FreeCholorineIdealMin, Pool.SuggestedValues.FreeCholorineIdealMax)),
+                ("pH", StyleHelper.GetColorForLevelType(PoolMath.ChemicalLevelType.Ph), GetAlertLevel(Overview?.Ph, Pool.SuggestedValues.PhMin, Pool.SuggestedValues.PhMax, Pool.SuggestedValues.PhIdealMin, Pool.SuggestedValues.PhIdealMax)),
+                ("TA", StyleHelper.GetColorForLevelType(PoolMath.ChemicalLevelType.TA), GetAlertLevel(Overview?.TotalAlkalinity, Pool.SuggestedValues.TotalAlkalinityMin, Pool.SuggestedValues.TotalAlkalinityMax, Pool.SuggestedValues.TotalAlkalinityIdealMin, Pool.SuggestedValues.TotalAlkalinityIdealMax)),
+                ("CYA", StyleHelper.GetColorForLevelType(PoolMath.ChemicalLevelType.CYA), GetAlertLevel(Overview?.Cya, Pool.SuggestedValues.CyaMin, Pool.SuggestedValues.CyaMax, Pool.SuggestedValues.CyaIdealMin, Pool.SuggestedValues.CyaIdealMax)),
+                ("CH", StyleHelper.GetColorForLevelType(PoolMath.ChemicalLevelType.CH), GetAlertLevel(Overview?.CalciumHardness, Pool.SuggestedValues.CalciumHardnessMin, Pool.SuggestedValues.CalciumHardnessMax, Pool.SuggestedValues.CalciumHardnessIdealMin, Pool.SuggestedValues.CalciumHardnessIdealMax))
             };
 
             if (Pool.TrackBorates) {                
-                list.Add(("BOR", StyleHelper.GetColorForLevelType(PoolMath.ChemicalLevelType.Borates), HasAlertLevel(Overview?.Borates, Pool.BoratesMin, Pool.BoratesMax, null, null)));
+                list.Add(("BOR", StyleHelper.GetColorForLevelType(PoolMath.ChemicalLevelType.Borates), GetAlertLevel(Overview?.Borates, Pool.BoratesMin, Pool.BoratesMax, null, null)));
             }
 
             if (Pool.TrackSalt) {                
-                list.Add(("SALT", StyleHelper.GetColorForLevelType(PoolMath.ChemicalLevelType.Salt), HasAlertLevel(Overview?.Salt, Pool.SaltMin, Pool.SaltMax, null, null)));
+                list.Add(("SALT", StyleHelper.GetColorForLevelType(PoolMath.ChemicalLevelType.Salt), GetAlertLevel(Overview?.Salt, Pool.SaltMin, Pool.SaltMax, null, null)));
             }
 
             if (Pool.TrackCSI) {
-                list.Add(("CSI", StyleHelper.GetColorForLevelType(PoolMath.ChemicalLevelType.CSI), HasAlertLevel(Overview?.CSI, Pool.CsiMin, Pool.CsiMax, null, null)));
+                list.Add(("CSI", StyleHelper.GetColorForLevelType(PoolMath.ChemicalLevelType.CSI), GetAlertLevel(Overview?.CSI, Pool.CsiMin, Pool.CsiMax, null, null)));
             }
 
             return list;
@@ -162,22 +162,22 @@ namespace CydeBex
         /// Builds coloured name spans separated by ", " spans, e.g. FC, pH, CH. It returns an empty
         /// list for no alerts. Callers only pass non-empty lists.
         /// </summary>
-        static List<Span> bah(IEnumerable<(string name, Color bgColor, AlertType type)> alerts) {
-            var join = true;
-            var vspans = new List<Span>();
+        static List<Span> JoinAlertNames(IEnumerable<(string name, Color bgColor, AlertType type)> alerts) {
+            var first = true;
+            var spans = new List<Span>();
 
             foreach (var alert in alerts) {
-                if (join == false) {
-                    vspans.Add(SpanBuilder.Create(", "));
+                if (first == false) {
+                    spans.Add(SpanBuilder.Create(", "));
                 }
                 else {
-                    join = false;
+                    first = false;
                 }
 
-                vspans.Add(SpanBuilder.Create(alert.name, alert.bgColor, true, NamedSize.Body));
+                spans.Add(SpanBuilder.Create(alert.name, alert.bgColor, true, NamedSize.Body));
             }
 
-            return vspans;
+            return spans;
         }
 
         /// <summary>
@@ -211,7 +211,7 @@ namespace CydeBex
                 };
 
                 if (recommendedLevelAlerts.Any()) {
-                    var variableSpans = bah(recommendedLevelAlerts); // Require join function since can't use join when using string and list                    
+                    var variableSpans = JoinAlertNames(recommendedLevelAlerts); // Require join function since can't use join when using string and list                    
                     // The verb agrees with the count: one name gives "is", two or more give "are".
                     variableSpans.Add(SpanBuilder.Create($" {(recommendedLevelAlerts.Count > 1 ? "are" : "is")} outside the recommended range", default(Color), false, NamedSize.Body));
 
@@ -223,7 +223,7 @@ namespace CydeBex
                 }
 
                 if (idealLevelAlerts.Any()) {
-                    var variableSpans = bah(idealLevelAlerts); // Require join function since can't use join when using string and list                    
+                    var variableSpans = JoinAlertNames(idealLevelAlerts); // Require join function since can't use join when using string and list                    
                     variableSpans.Add(SpanBuilder.Create($" {(idealLevelAlerts.Count > 1 ? "are" : "is")} outside the ideal range", default(Color), false, NamedSize.Body));
 
                     list.Add(new OverviewAlert {
@@ -517,9 +517,9 @@ namespace CydeBex
         /// <summary>
         /// This is in-memory only, so hiding does not persist beyond this view model.
         /// </summary>
-        public bool FunGoverned { get; set; }
+        public bool SillyHidden { get; set; }
 
-        public bool SillyVisible => !FunGoverned && IsSillyUser;
+        public bool SillyVisible => !SillyHidden && IsSillyUser;
 
         ICommand hideSillyCommand;
         public ICommand HideSillyCommand {
@@ -527,7 +527,7 @@ namespace CydeBex
 
                 if (hideSillyCommand == null) {
                     hideSillyCommand = new Command(() => {
-                        FunGoverned = true;
+                        SillyHidden = true;
                         NotifyPropertyChanged(nameof(SillyVisible));
                     });
                 }

@@ -78,9 +78,9 @@ namespace CydeBex
       {
          // The handler is registered only on this control's own property, so the cast cannot fail.
          // It copies the new unit into the picker, keeping the dropdown in step with VolumeUnit.
-         var x = (PoolVolumeControl)obj;
+         var control = (PoolVolumeControl)obj;
 
-         x.pickerVolumeUnit.SelectedValue = (EnumItem<Units>)newValue;
+         control.pickerVolumeUnit.SelectedValue = newValue;
       }
    }
 

@@ -5,10 +5,10 @@ namespace CydeBex
     public partial class SummaryPage : ContentPage
     {
         /// <summary>
-        /// Builds the row template for the per-category summary list: item name on the left,
+        /// Builds the row template for the expense list, one row per cost type: item name on the left,
         /// currency total on the right.
         /// </summary>
-        private static DataTemplate CreateSummaryTemplate()
+        private static DataTemplate CreateExpenseTemplate()
         {
             return new DataTemplate(() =>
             {

@@ -31,8 +31,8 @@ namespace CydeBex
         public SummaryPage ()
 		{
 			InitializeComponent();
-            // The expense rows come from SummaryPage.2's template: name and total.
-            BindableLayout.SetItemTemplate(expensesLayout, CreateSummaryTemplate());
+            // The expense rows come from CreateExpenseTemplate: name and total.
+            BindableLayout.SetItemTemplate(expensesLayout, CreateExpenseTemplate());
             viewModel = new SummaryViewModel();
 			BindingContext = viewModel;
             // All preset buttons, so DeselectButtons can reset every one before a single button is
@@ -217,10 +217,10 @@ namespace CydeBex
 
         private void DeselectButtons()
         {
-            foreach (var butt in buttons)
+            foreach (var button in buttons)
             {
-                butt.FontAttributes = FontAttributes.None;
-                butt.BorderWidth = 1;
+                button.FontAttributes = FontAttributes.None;
+                button.BorderWidth = 1;
             }
         }
 

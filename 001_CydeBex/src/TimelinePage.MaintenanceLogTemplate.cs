@@ -36,25 +36,25 @@ namespace CydeBex
             {
                 var topSL = new StackLayout {Orientation = StackOrientation.Horizontal};
                 {
-                    var label = new Label
+                    var timeAgoLabel = new Label
                     {
                         HorizontalOptions = LayoutOptions.StartAndExpand,
                         AutomationId = "testLogTimeAgo"
                     };
                     // Both labels bind the same LogTimestamp and differ only by converter: this
                     // one gives the relative time, the one on the right the actual time.
-                    label.SetBinding(Label.TextProperty, new Binding("LogTimestamp", converter: Converters.TimestampToHumanConverter));
-                    label.SetDynamicResource(VisualElement.StyleProperty, "labelTimelineTimestamp");
-                    topSL.Children.Add(label);
+                    timeAgoLabel.SetBinding(Label.TextProperty, new Binding("LogTimestamp", converter: Converters.TimestampToHumanConverter));
+                    timeAgoLabel.SetDynamicResource(VisualElement.StyleProperty, "labelTimelineTimestamp");
+                    topSL.Children.Add(timeAgoLabel);
 
-                    var label2 = new Label
+                    var timestampLabel = new Label
                     {
                         HorizontalOptions = LayoutOptions.End,
                         AutomationId = "testLogTimestamp"
                     };
-                    label2.SetBinding(Label.TextProperty, new Binding("LogTimestamp", converter: Converters.TimestampToActualConverter));
-                    label2.SetDynamicResource(VisualElement.StyleProperty, "labelTimelineTimestamp");
-                    topSL.Children.Add(label2);
+                    timestampLabel.SetBinding(Label.TextProperty, new Binding("LogTimestamp", converter: Converters.TimestampToActualConverter));
+                    timestampLabel.SetDynamicResource(VisualElement.StyleProperty, "labelTimelineTimestamp");
+                    topSL.Children.Add(timestampLabel);
                 }
 
                 stackLayout.Children.Add(topSL);
@@ -80,20 +80,20 @@ namespace CydeBex
                     grid.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Star });
 
                     {
-                        var rr = new Grid();
+                        var iconGrid = new Grid();
                         // The corner radius of 20 is half the 40 by 40 size below, which turns the
                         // square icon background into a circle. Change both together or the shape
                         // stops being round.
-                        rr.SetValue(RoundTheCornersEffect.CornerRadiusProperty, 20);
-                        rr.SetValue(RoundTheCornersEffect.BorderWidthProperty, 1);
+                        iconGrid.SetValue(RoundTheCornersEffect.CornerRadiusProperty, 20);
+                        iconGrid.SetValue(RoundTheCornersEffect.BorderWidthProperty, 1);
                         // Colors come from dynamic resources so the circle follows the current
                         // theme the same way the card does.
-                        rr.SetDynamicResource(RoundTheCornersEffect.BackgroundColorProperty, "ColorCardBackground");
-                        rr.SetDynamicResource(RoundTheCornersEffect.BorderColorProperty, "ColorEntryBorder");
-                        rr.SetValue(RoundTheCornersEffect.HasShadowProperty, false);
-                        rr.WidthRequest   = 40;
-                        rr.HeightRequest  = 40;
-                        Grid.SetColumn(rr, 0);
+                        iconGrid.SetDynamicResource(RoundTheCornersEffect.BackgroundColorProperty, "ColorCardBackground");
+                        iconGrid.SetDynamicResource(RoundTheCornersEffect.BorderColorProperty, "ColorEntryBorder");
+                        iconGrid.SetValue(RoundTheCornersEffect.HasShadowProperty, false);
+                        iconGrid.WidthRequest   = 40;
+                        iconGrid.HeightRequest  = 40;
+                        Grid.SetColumn(iconGrid, 0);
 
                         // The 20 by 20 icon sits centred in the 40 by 40 circle, leaving a 10 unit
                         // ring on each side.
@@ -105,9 +105,9 @@ namespace CydeBex
                             WidthRequest               = 20,
                         };
                         Grid.SetColumn(img, 0);
-                        rr.Children.Add(img);
+                        iconGrid.Children.Add(img);
 
-                        grid.Children.Add(rr);
+                        grid.Children.Add(iconGrid);
                     }
 
                     {
@@ -133,15 +133,15 @@ namespace CydeBex
                     grid.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Star });
 
                     {
-                        var rr = new Grid();
-                        rr.SetValue(RoundTheCornersEffect.CornerRadiusProperty, 20);
-                        rr.SetValue(RoundTheCornersEffect.BorderWidthProperty, 1);
-                        rr.SetDynamicResource(RoundTheCornersEffect.BackgroundColorProperty, "ColorCardBackground");
-                        rr.SetDynamicResource(RoundTheCornersEffect.BorderColorProperty, "ColorEntryBorder");
-                        rr.SetValue(RoundTheCornersEffect.HasShadowProperty, false);
-                        rr.WidthRequest                = 40;
-                        rr.HeightRequest               = 40;
-                        Grid.SetColumn(rr, 0);
+                        var iconGrid = new Grid();
+                        iconGrid.SetValue(RoundTheCornersEffect.CornerRadiusProperty, 20);
+                        iconGrid.SetValue(RoundTheCornersEffect.BorderWidthProperty, 1);
+                        iconGrid.SetDynamicResource(RoundTheCornersEffect.BackgroundColorProperty, "ColorCardBackground");
+                        iconGrid.SetDynamicResource(RoundTheCornersEffect.BorderColorProperty, "ColorEntryBorder");
+                        iconGrid.SetValue(RoundTheCornersEffect.HasShadowProperty, false);
+                        iconGrid.WidthRequest                = 40;
+                        iconGrid.HeightRequest               = 40;
+                        Grid.SetColumn(iconGrid, 0);
 
                         var img = new Image
                         {
@@ -151,9 +151,9 @@ namespace CydeBex
                             WidthRequest               = 20,
                         };
                         Grid.SetColumn(img, 0);
-                        rr.Children.Add(img);
+                        iconGrid.Children.Add(img);
 
-                        grid.Children.Add(rr);
+                        grid.Children.Add(iconGrid);
                     }
 
                     {
@@ -180,15 +180,15 @@ namespace CydeBex
                     grid.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Star });
 
                     {
-                        var rr = new Grid();
-                        rr.SetValue(RoundTheCornersEffect.CornerRadiusProperty, 20);
-                        rr.SetValue(RoundTheCornersEffect.BorderWidthProperty, 1);
-                        rr.SetDynamicResource(RoundTheCornersEffect.BackgroundColorProperty, "ColorCardBackground");
-                        rr.SetDynamicResource(RoundTheCornersEffect.BorderColorProperty, "ColorEntryBorder");
-                        rr.SetValue(RoundTheCornersEffect.HasShadowProperty, false);
-                        rr.WidthRequest = 40;
-                        rr.HeightRequest = 40;
-                        Grid.SetColumn(rr, 0);
+                        var iconGrid = new Grid();
+                        iconGrid.SetValue(RoundTheCornersEffect.CornerRadiusProperty, 20);
+                        iconGrid.SetValue(RoundTheCornersEffect.BorderWidthProperty, 1);
+                        iconGrid.SetDynamicResource(RoundTheCornersEffect.BackgroundColorProperty, "ColorCardBackground");
+                        iconGrid.SetDynamicResource(RoundTheCornersEffect.BorderColorProperty, "ColorEntryBorder");
+                        iconGrid.SetValue(RoundTheCornersEffect.HasShadowProperty, false);
+                        iconGrid.WidthRequest = 40;
+                        iconGrid.HeightRequest = 40;
+                        Grid.SetColumn(iconGrid, 0);
 
                         var img = new Image
                         {
@@ -198,9 +198,9 @@ namespace CydeBex
                             WidthRequest = 20,
                         };
                         Grid.SetColumn(img, 0);
-                        rr.Children.Add(img);
+                        iconGrid.Children.Add(img);
 
-                        grid.Children.Add(rr);
+                        grid.Children.Add(iconGrid);
                     }
 
                     {
@@ -226,15 +226,15 @@ namespace CydeBex
                     grid.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Star });
 
                     {
-                        var rr = new Grid();
-                        rr.SetValue(RoundTheCornersEffect.CornerRadiusProperty, 20);
-                        rr.SetValue(RoundTheCornersEffect.BorderWidthProperty, 1);
-                        rr.SetDynamicResource(RoundTheCornersEffect.BackgroundColorProperty, "ColorCardBackground");
-                        rr.SetDynamicResource(RoundTheCornersEffect.BorderColorProperty, "ColorEntryBorder");
-                        rr.SetValue(RoundTheCornersEffect.HasShadowProperty, false);
-                        rr.WidthRequest = 40;
-                        rr.HeightRequest = 40;
-                        Grid.SetColumn(rr, 0);
+                        var iconGrid = new Grid();
+                        iconGrid.SetValue(RoundTheCornersEffect.CornerRadiusProperty, 20);
+                        iconGrid.SetValue(RoundTheCornersEffect.BorderWidthProperty, 1);
+                        iconGrid.SetDynamicResource(RoundTheCornersEffect.BackgroundColorProperty, "ColorCardBackground");
+                        iconGrid.SetDynamicResource(RoundTheCornersEffect.BorderColorProperty, "ColorEntryBorder");
+                        iconGrid.SetValue(RoundTheCornersEffect.HasShadowProperty, false);
+                        iconGrid.WidthRequest = 40;
+                        iconGrid.HeightRequest = 40;
+                        Grid.SetColumn(iconGrid, 0);
 
                         var img = new Image
                         {
@@ -244,9 +244,9 @@ namespace CydeBex
                             WidthRequest = 20,
                         };
                         Grid.SetColumn(img, 0);
-                        rr.Children.Add(img);
+                        iconGrid.Children.Add(img);
 
-                        grid.Children.Add(rr);
+                        grid.Children.Add(iconGrid);
                     }
 
                     {
@@ -272,15 +272,15 @@ namespace CydeBex
                     grid.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Star });
 
                     {
-                        var rr = new Grid();
-                        rr.SetValue(RoundTheCornersEffect.CornerRadiusProperty, 20);
-                        rr.SetValue(RoundTheCornersEffect.BorderWidthProperty, 1);
-                        rr.SetDynamicResource(RoundTheCornersEffect.BackgroundColorProperty, "ColorCardBackground");
-                        rr.SetDynamicResource(RoundTheCornersEffect.BorderColorProperty, "ColorEntryBorder");
-                        rr.SetValue(RoundTheCornersEffect.HasShadowProperty, false);
-                        rr.WidthRequest = 40;
-                        rr.HeightRequest = 40;
-                        Grid.SetColumn(rr, 0);
+                        var iconGrid = new Grid();
+                        iconGrid.SetValue(RoundTheCornersEffect.CornerRadiusProperty, 20);
+                        iconGrid.SetValue(RoundTheCornersEffect.BorderWidthProperty, 1);
+                        iconGrid.SetDynamicResource(RoundTheCornersEffect.BackgroundColorProperty, "ColorCardBackground");
+                        iconGrid.SetDynamicResource(RoundTheCornersEffect.BorderColorProperty, "ColorEntryBorder");
+                        iconGrid.SetValue(RoundTheCornersEffect.HasShadowProperty, false);
+                        iconGrid.WidthRequest = 40;
+                        iconGrid.HeightRequest = 40;
+                        Grid.SetColumn(iconGrid, 0);
 
                         var img = new Image
                         {
@@ -290,9 +290,9 @@ namespace CydeBex
                             WidthRequest = 20,
                         };
                         Grid.SetColumn(img, 0);
-                        rr.Children.Add(img);
+                        iconGrid.Children.Add(img);
 
-                        grid.Children.Add(rr);
+                        grid.Children.Add(iconGrid);
                     }
 
                     {
@@ -318,15 +318,15 @@ namespace CydeBex
                     grid.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Star });
 
                     {
-                        var rr = new Grid();
-                        rr.SetValue(RoundTheCornersEffect.CornerRadiusProperty, 20);
-                        rr.SetValue(RoundTheCornersEffect.BorderWidthProperty, 1);
-                        rr.SetDynamicResource(RoundTheCornersEffect.BackgroundColorProperty, "ColorCardBackground");
-                        rr.SetDynamicResource(RoundTheCornersEffect.BorderColorProperty, "ColorEntryBorder");
-                        rr.SetValue(RoundTheCornersEffect.HasShadowProperty, false);
-                        rr.WidthRequest = 40;
-                        rr.HeightRequest = 40;
-                        Grid.SetColumn(rr, 0);
+                        var iconGrid = new Grid();
+                        iconGrid.SetValue(RoundTheCornersEffect.CornerRadiusProperty, 20);
+                        iconGrid.SetValue(RoundTheCornersEffect.BorderWidthProperty, 1);
+                        iconGrid.SetDynamicResource(RoundTheCornersEffect.BackgroundColorProperty, "ColorCardBackground");
+                        iconGrid.SetDynamicResource(RoundTheCornersEffect.BorderColorProperty, "ColorEntryBorder");
+                        iconGrid.SetValue(RoundTheCornersEffect.HasShadowProperty, false);
+                        iconGrid.WidthRequest = 40;
+                        iconGrid.HeightRequest = 40;
+                        Grid.SetColumn(iconGrid, 0);
 
                         var img = new Image
                         {
@@ -336,9 +336,9 @@ namespace CydeBex
                             WidthRequest = 20,
                         };
                         Grid.SetColumn(img, 0);
-                        rr.Children.Add(img);
+                        iconGrid.Children.Add(img);
 
-                        grid.Children.Add(rr);
+                        grid.Children.Add(iconGrid);
                     }
 
                     {
@@ -445,12 +445,12 @@ namespace CydeBex
 
                 // The second separator and the weather line share one visibility binding, so the
                 // divider only appears when there is weather to divide off.
-                var separator2 = new BoxView();
-                separator2.SetDynamicResource(VisualElement.StyleProperty, "separator");
+                var weatherSeparator = new BoxView();
+                weatherSeparator.SetDynamicResource(VisualElement.StyleProperty, "separator");
                 // Visibility is tested only for a null or present Weather object, not for its
                 // contents.
-                separator2.SetBinding(VisualElement.IsVisibleProperty, new Binding("Weather", converter: (IValueConverter) this.Resources["ObjectToBoolConverter"]));
-                stackLayout.Children.Add(separator2);
+                weatherSeparator.SetBinding(VisualElement.IsVisibleProperty, new Binding("Weather", converter: (IValueConverter) this.Resources["ObjectToBoolConverter"]));
+                stackLayout.Children.Add(weatherSeparator);
 
                 var oneLiner = new WeatherOneLiner();
                 oneLiner.SetBinding(VisualElement.IsVisibleProperty, new Binding("Weather", converter: (IValueConverter) this.Resources["ObjectToBoolConverter"]));

@@ -11,7 +11,7 @@ namespace CydeBex
         private DataTemplate LoadNoteLogTemplate()
         {
             // Card order top to bottom: time row, separator, icon and notes, separator, weather.
-            var dataTemplate =
+            return
                 new DataTemplate(() =>
                     {
                         var card =
@@ -105,24 +105,24 @@ namespace CydeBex
 
                         // A 40 by 40 grid with corner radius 20, half its side, is drawn as a
                         // circle with a 1 unit border behind the icon.
-                        var frame =
+                        var iconGrid =
                             new Grid
                             { 
                                 VerticalOptions = LayoutOptions.Center,
                                 WidthRequest = 40,
                                 HeightRequest = 40
                             };
-                        Grid.SetRow(frame, 0);
-                        Grid.SetColumn(frame, 0);
-                        frame.SetValue(RoundTheCornersEffect.CornerRadiusProperty, 20);
-                        frame.SetValue(RoundTheCornersEffect.BorderWidthProperty, 1);
-                        frame.SetDynamicResource(RoundTheCornersEffect.BorderColorProperty, "ColorEntryBorder");
-                        frame.SetDynamicResource(RoundTheCornersEffect.BackgroundColorProperty, "ColorCardBackground");
-                        frame.SetValue(RoundTheCornersEffect.HasShadowProperty, false);
+                        Grid.SetRow(iconGrid, 0);
+                        Grid.SetColumn(iconGrid, 0);
+                        iconGrid.SetValue(RoundTheCornersEffect.CornerRadiusProperty, 20);
+                        iconGrid.SetValue(RoundTheCornersEffect.BorderWidthProperty, 1);
+                        iconGrid.SetDynamicResource(RoundTheCornersEffect.BorderColorProperty, "ColorEntryBorder");
+                        iconGrid.SetDynamicResource(RoundTheCornersEffect.BackgroundColorProperty, "ColorCardBackground");
+                        iconGrid.SetValue(RoundTheCornersEffect.HasShadowProperty, false);
 
                         // The 20 by 20 icon sits centred in the 40 by 40 circle, leaving 10 units
                         // on each side.
-                        var labelIcon = new Image
+                        var icon = new Image
                         {
                             Source = "timelinenote.png",
                             VerticalOptions = LayoutOptions.Center,
@@ -130,11 +130,11 @@ namespace CydeBex
                             WidthRequest = 20,
                             BackgroundColor = Color.Transparent
                         };
-                        Grid.SetRow(labelIcon, 0);
-                        Grid.SetColumn(labelIcon, 0);
+                        Grid.SetRow(icon, 0);
+                        Grid.SetColumn(icon, 0);
 
-                        frame.Children.Add(labelIcon);
-                        layoutForDoAndNote.Children.Add(frame);
+                        iconGrid.Children.Add(icon);
+                        layoutForDoAndNote.Children.Add(iconGrid);
 
                         var label = new Label();
                         Grid.SetRow(label, 0);
@@ -150,18 +150,18 @@ namespace CydeBex
 
                         card.Children.Add(layoutForDoAndNote);
 
-                        var separator2 = new BoxView();
-                        separator2.SetDynamicResource(VisualElement.StyleProperty, "separator");
+                        var weatherSeparator = new BoxView();
+                        weatherSeparator.SetDynamicResource(VisualElement.StyleProperty, "separator");
                         // The separator and the weather line share the same Weather binding and
                         // converter so both appear or hide together; an entry without weather
                         // shows neither.
-                        separator2.SetBinding(
+                        weatherSeparator.SetBinding(
                             VisualElement.IsVisibleProperty,
                             new Binding(
                                 path: "Weather", 
                                 converter: (IValueConverter)Application.Current.Resources["ObjectToBoolConverter"]));
                         
-                        card.Children.Add(separator2);
+                        card.Children.Add(weatherSeparator);
 
                         var weatherOneLiner = new WeatherOneLiner();
                         // Receives the entry's Weather object; visibility is driven separately by
@@ -196,8 +196,6 @@ namespace CydeBex
 
                         return cell;
                     });
-
-            return dataTemplate;
         }
     }
 }

@@ -79,11 +79,11 @@ namespace CydeBex {
 
 				if (Weather.WindSpeed.HasValue) {
 					string unit = units == Units.Standard ? " mph" : " km/h";
-					double winsSpeed = Weather.WindSpeed.Value;
+					double windSpeed = Weather.WindSpeed.Value;
 					if (units == Units.Standard) {
-						winsSpeed = Calculator.KmPerHourToMilesPerHour(winsSpeed);
+						windSpeed = Calculator.KmPerHourToMilesPerHour(windSpeed);
 					}
-					info += "Wind: " + Math.Abs(winsSpeed).ToString("0") + unit;
+					info += "Wind: " + Math.Abs(windSpeed).ToString("0") + unit;
 				}
 
 				text.Text = info;

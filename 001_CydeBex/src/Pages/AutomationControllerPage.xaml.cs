@@ -208,8 +208,8 @@ namespace CydeBex.Pages
         {
             // The cast truncates toward zero, so 42.9 shows as "42 %". This only updates the
             // label; the controller is sent the value when the drag completes.
-            var temp = (int) e.NewValue;
-            labelSwgPercent.Text = $"{temp} %";
+            var percent = (int) e.NewValue;
+            labelSwgPercent.Text = $"{percent} %";
         }
 
         void HumbleEntry_TextChanged(object sender, TextChangedEventArgs e)
@@ -227,13 +227,13 @@ namespace CydeBex.Pages
             if (viewModel.IsUpdatingFromInfo)
                 return;
 
-            var temp = (int)sliderSwgPercent.Value;
+            var percent = (int)sliderSwgPercent.Value;
             // Sends only values inside the slider's 0 to 100 range; for example a drag ending at
             // 55.7 sends 55.
-            if (temp >= 0 && temp <= 100)
+            if (percent >= 0 && percent <= 100)
             {
-                labelSwgPercent.Text = $"{temp} %";
-                await UpdateSwg(temp);
+                labelSwgPercent.Text = $"{percent} %";
+                await UpdateSwg(percent);
             }
         }
     }

@@ -230,13 +230,13 @@ namespace CydeBex.Services
 
         public IEnumerable<ScheduleDayCalculation> CalculateSchedules(DateTime start, DateTime end, Pool pool)
         {
-            // Despite its name this is the end of the start day, so changes earlier that day are
+            // This is the end of the start day, so changes earlier that day are
             // left out here and covered by the insert below.
-            var startMinOfDay = new DateTime(start.Year, start.Month, start.Day, 23, 59, 59, 999, DateTimeKind.Utc);
+            var startMaxOfDay = new DateTime(start.Year, start.Month, start.Day, 23, 59, 59, 999, DateTimeKind.Utc);
             var endMaxOfDay = new DateTime(end.Year, end.Month, end.Day, 23, 59, 59, 999, DateTimeKind.Utc);
             var changes = logs.Query()
                 .Where(l => l.Type == "pumpschedule" && l.PoolId == pool.Id
-                                                       && l.LogTimestamp >= startMinOfDay
+                                                       && l.LogTimestamp >= startMaxOfDay
                                                        && l.LogTimestamp <= endMaxOfDay)
                 .Select(l => (PumpScheduleChangeLog)l)
                 .ToList();

@@ -65,8 +65,8 @@ namespace CydeBex.ViewModels
 
             if (file != null)
             {
-                var importFilePage = new ImportBackupPage(file);
-                await Navigation.PushAsync(importFilePage);
+                var importBackupPage = new ImportBackupPage(file);
+                await Navigation.PushAsync(importBackupPage);
             }
         });
 
@@ -192,9 +192,9 @@ namespace CydeBex.ViewModels
 
             // The file is reopened only after the writer's block has flushed the buffered rows, and
             // is deleted when this stream closes.
-            using var fs2 = new FileStream(filename, FileMode.Open, FileAccess.Read, FileShare.Read, 4096, FileOptions.DeleteOnClose);
+            using var exportStream = new FileStream(filename, FileMode.Open, FileAccess.Read, FileShare.Read, 4096, FileOptions.DeleteOnClose);
 
-            await exportService.ExportAsync(fs2, "PoolMath-TestLogs-Export.csv", pool.Name + " Test Logs " + DateTime.Now.ToString("yyyy-MM-dd"), "text/csv");
+            await exportService.ExportAsync(exportStream, "PoolMath-TestLogs-Export.csv", pool.Name + " Test Logs " + DateTime.Now.ToString("yyyy-MM-dd"), "text/csv");
 
             HudService.Dismiss();
         });
