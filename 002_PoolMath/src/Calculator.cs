@@ -22,16 +22,16 @@ namespace PoolMath
             return $"{volume.ToString(format)} %";
         }
 
-        public static string FormatWeight(double volume, Units toUnit)
+        public static string FormatWeight(double weight, Units toUnit)
         {
-            var format = volume < 10 ? "0.0" : "0";
-            return $"{volume.ToString(format)} {(toUnit == Units.Metric ? "g" : "oz")}";
+            var format = weight < 10 ? "0.0" : "0";
+            return $"{weight.ToString(format)} {(toUnit == Units.Metric ? "g" : "oz")}";
         }
 
-        public static string FormatLargeWeight(double volume, Units toUnit)
+        public static string FormatLargeWeight(double weight, Units toUnit)
         {
-            var format = volume < 10 ? "0.0" : "0";
-            return $"{volume.ToString(format)} {(toUnit == Units.Metric ? "kg" : "lbs")}";
+            var format = weight < 10 ? "0.0" : "0";
+            return $"{weight.ToString(format)} {(toUnit == Units.Metric ? "kg" : "lbs")}";
         }
 
         /// <summary>
@@ -172,9 +172,9 @@ namespace PoolMath
         }
 
         /// <summary>
-        /// Convert Celsius To Farenheit
+        /// Convert Celsius To Fahrenheit
         /// </summary>
-        public static double CelsiusToFarenheit(double c)
+        public static double CelsiusToFahrenheit(double c)
         {
             return c * 1.8 + 32.0;
         }
@@ -218,15 +218,15 @@ namespace PoolMath
         /// Rounds the amount given to the nearest value provided
         /// </summary>
         /// <param name="amountToRound">Amount to round</param>
-        /// <param name="nearstOf">Nearest Value to round to</param>
+        /// <param name="nearestOf">Nearest Value to round to</param>
         /// <param name="fairness">Custom rounding value</param>
         /// <returns>Rounded number</returns>
-        public static double RoundToNearest(double amountToRound, double nearstOf, double fairness = .50)
+        public static double RoundToNearest(double amountToRound, double nearestOf, double fairness = .50)
         {
-            // Rounds to the nearest multiple of nearstOf; fairness 0.5 gives round-half-up.
-            // Example: 7.3 to nearest 0.5 is Floor(14.6 + 0.5) * 0.5 = 7.0. A nearstOf of zero
+            // Rounds to the nearest multiple of nearestOf; fairness 0.5 gives round-half-up.
+            // Example: 7.3 to nearest 0.5 is Floor(14.6 + 0.5) * 0.5 = 7.0. A nearestOf of zero
             // divides by zero.
-            return Math.Floor((amountToRound / nearstOf) + fairness) * nearstOf;
+            return Math.Floor((amountToRound / nearestOf) + fairness) * nearestOf;
         }
 
         public static double NormalizeAmountToSmallest(UnitOfMeasurement unit, double amount)
@@ -640,10 +640,10 @@ namespace PoolMath
             {
                 // 4259.15 is the ppm-gallons per ounce factor; Volume uses 0.7988 as the
                 // volume-per-weight factor.
-                double tas = (toTA - fromTA) * GetGallons(volume, volumeFromUnit) / 4259.15;
+                double productOz = (toTA - fromTA) * GetGallons(volume, volumeFromUnit) / 4259.15;
 
-                result.Volume = LocalizeVolumeOunces(tas * 0.7988, toUnit);
-                result.Weight = LocalizeWeightOunces(tas,  toUnit);
+                result.Volume = LocalizeVolumeOunces(productOz * 0.7988, toUnit);
+                result.Weight = LocalizeWeightOunces(productOz,  toUnit);
             }
 
             return result;
@@ -661,18 +661,18 @@ namespace PoolMath
 
             if (fromCH < toCH)
             {
-                double of;
+                double productOz;
                 if (chType == CalciumHardnessType.CalciumChlorideDihydrate)
                 {
-                    of = (toCH - fromCH) * GetGallons(volume, volumeInUnit) / 5098.82;
-                    result.Volume = LocalizeVolumeOunces(of * 0.7988, toUnit);
-                    result.Weight = LocalizeWeightOunces(of , toUnit);
+                    productOz = (toCH - fromCH) * GetGallons(volume, volumeInUnit) / 5098.82;
+                    result.Volume = LocalizeVolumeOunces(productOz * 0.7988, toUnit);
+                    result.Weight = LocalizeWeightOunces(productOz , toUnit);
                 }
                 else
                 {
-                    of = (toCH - fromCH) * GetGallons(volume, volumeInUnit) / 6754.11;
-                    result.Volume = LocalizeVolumeOunces(of * 1.148, toUnit);
-                    result.Weight = LocalizeWeightOunces(of , toUnit);
+                    productOz = (toCH - fromCH) * GetGallons(volume, volumeInUnit) / 6754.11;
+                    result.Volume = LocalizeVolumeOunces(productOz * 1.148, toUnit);
+                    result.Weight = LocalizeWeightOunces(productOz , toUnit);
                 }
             }
             else
@@ -711,18 +711,18 @@ namespace PoolMath
 
             if (fromCya < toCya)
             {
-                double fo;
+                double productOz;
                 if (cyaType == CyaType.Granular)
                 {
-                    fo = (toCya - fromCya) * GetGallons(volume, volumeInUnit) / 7489.51;
-                    result.Volume = LocalizeVolumeOunces(fo * 1.042, toUnit);
-                    result.Weight = LocalizeWeightOunces(fo , toUnit);
+                    productOz = (toCya - fromCya) * GetGallons(volume, volumeInUnit) / 7489.51;
+                    result.Volume = LocalizeVolumeOunces(productOz * 1.042, toUnit);
+                    result.Weight = LocalizeWeightOunces(productOz , toUnit);
                 }
                 else
                 {
                     // Liquid CYA sets only Volume, and Weight stays -1.
-                    fo = (toCya - fromCya) * GetGallons(volume,  volumeInUnit) / 2890.0;
-                    result.Volume = LocalizeVolumeOunces(fo , toUnit);
+                    productOz = (toCya - fromCya) * GetGallons(volume,  volumeInUnit) / 2890.0;
+                    result.Volume = LocalizeVolumeOunces(productOz , toUnit);
                 }
             }
             else if (fromCya > toCya)
@@ -748,10 +748,10 @@ namespace PoolMath
 
             if (fromSalt < toSalt)
             {
-                double po = (toSalt - fromSalt) * GetGallons(volume, volumeInUnit) / 7468.64;
+                double saltOz = (toSalt - fromSalt) * GetGallons(volume, volumeInUnit) / 7468.64;
                 // The result is not ounces but goes through LocalizeWeightPounds, which divides by
                 // 16 for US.
-                result.Weight = LocalizeWeightPounds(po, toUnit);
+                result.Weight = LocalizeWeightPounds(saltOz, toUnit);
             }
             else if (fromSalt > toSalt)
             {
@@ -833,7 +833,7 @@ namespace PoolMath
             }
 
             // Carbonate alkalinity: TA less the cyanurate and borate contributions at this pH.
-            double ub = ta - 0.38772 * cya / (1.0 + Math.Pow(10.0, 6.83 - ph)) - 4.63 * borates / (1.0 + Math.Pow(10.0, 9.11 - ph));
+            double carbonateAlkalinity = ta - 0.38772 * cya / (1.0 + Math.Pow(10.0, 6.83 - ph)) - 4.63 * borates / (1.0 + Math.Pow(10.0, 9.11 - ph));
             double tdsr = salt - 1.1678 * ch;
 
             // Clamped so the ionic-strength square root never sees a negative value.
@@ -844,17 +844,17 @@ namespace PoolMath
 
             double factorInStabilityIndex = (1.5 * ch + ta) / 50045.0 + tdsr / 58440.0;
             double logTen = Math.Log(10.0);
-            double ry = ph - 11.677 + Math.Log(ch) / logTen + Math.Log(ub) / logTen - 2.56 * Math.Sqrt(factorInStabilityIndex) / (1.0 + 1.65 * Math.Sqrt(factorInStabilityIndex)) - 1412.5 / (temp + 273.15) + 4.7375;
+            double csi = ph - 11.677 + Math.Log(ch) / logTen + Math.Log(carbonateAlkalinity) / logTen - 2.56 * Math.Sqrt(factorInStabilityIndex) / (1.0 + 1.65 * Math.Sqrt(factorInStabilityIndex)) - 1412.5 / (temp + 273.15) + 4.7375;
 
             // CH of zero or a carbonate alkalinity of zero or less makes the logarithms infinite
             // or NaN, and 0 is returned in that case.
-            if (double.IsInfinity(ry) || double.IsNaN(ry))
+            if (double.IsInfinity(csi) || double.IsNaN(csi))
             {
                 return 0;
             }
 
             // Rounded half-up to two decimals.
-            return Math.Floor(ry * 100 + 0.5) / 100;
+            return Math.Floor(csi * 100 + 0.5) / 100;
         }
 
         public static Units GetUnits(UnitOfMeasurement unitOfMeasurement)

@@ -1059,8 +1059,8 @@ namespace PoolMath
 
             // Both FC ideal bounds are set to -1 for every input. FC is the only level whose ideal
             // range is not filled in from the tables below.
-            ret.FreeCholorineIdealMin = -1;
-            ret.FreeCholorineIdealMax = -1;
+            ret.FreeChlorineIdealMin = -1;
+            ret.FreeChlorineIdealMax = -1;
 
             // Calculate ranges.
             switch (buildType)
@@ -1240,8 +1240,8 @@ namespace PoolMath
         {
             public double FreeChlorineMin { get; set; }
             public double FreeChlorineMax { get; set; }
-            public double FreeCholorineIdealMin { get; set; }
-            public double FreeCholorineIdealMax { get; set; }
+            public double FreeChlorineIdealMin { get; set; }
+            public double FreeChlorineIdealMax { get; set; }
             public double FreeChlorineTarget { get; set; }
             public double FreeChlorineShock { get; set; }
 

@@ -20,7 +20,7 @@ namespace PoolMath
 
         public static string ToEtag(this DateTime? date)
         {
-            var dateString = date?.ToString("o") ?? null;
+            var dateString = date?.ToString("o");
             return dateString == null
                 ? null
                 : Util.Hash(dateString).Replace("-", "");

@@ -176,8 +176,8 @@ namespace CydeBex
 
         private bool OutsideIdealRange =>
             Pool is null || Pool.SuggestedValues is null || !TargetLevel.HasValue ||
-                (TargetLevel.Value < Pool.SuggestedValues.FreeCholorineIdealMin ||
-                    TargetLevel.Value > Pool.SuggestedValues.FreeCholorineIdealMax);
+                (TargetLevel.Value < Pool.SuggestedValues.FreeChlorineIdealMin ||
+                    TargetLevel.Value > Pool.SuggestedValues.FreeChlorineIdealMax);
 
         /// <summary>
         /// An ideal range counts as present only when its minimum is at least 0 and its maximum is
@@ -185,8 +185,8 @@ namespace CydeBex
         /// </summary>
         public bool HasIdealRange =>
             Pool != null && Pool.SuggestedValues != null &&
-            Pool.SuggestedValues.FreeCholorineIdealMin >= 0 &&
-            Pool.SuggestedValues.FreeCholorineIdealMax > 0;
+            Pool.SuggestedValues.FreeChlorineIdealMin >= 0 &&
+            Pool.SuggestedValues.FreeChlorineIdealMax > 0;
 
         public bool OutsideSuggestedRange => OutsideRecommendedRange || (HasIdealRange && OutsideIdealRange);
 
@@ -511,9 +511,9 @@ namespace CydeBex
                 RecommendedText = $"{Pool.SuggestedValues.FreeChlorineMin:0.0} ↔ {Pool.SuggestedValues.FreeChlorineMax:0.0}";
                 // IdealText is only overwritten when a valid ideal range exists, so otherwise it
                 // keeps its previous value.
-                if (Pool.SuggestedValues.FreeCholorineIdealMin >= 0 && Pool.SuggestedValues.FreeCholorineIdealMax > 0)
+                if (Pool.SuggestedValues.FreeChlorineIdealMin >= 0 && Pool.SuggestedValues.FreeChlorineIdealMax > 0)
                 {
-                    IdealText = $"{Pool.SuggestedValues.FreeCholorineIdealMin:0.0} ↔ {Pool.SuggestedValues.FreeCholorineIdealMax:0.0}";
+                    IdealText = $"{Pool.SuggestedValues.FreeChlorineIdealMin:0.0} ↔ {Pool.SuggestedValues.FreeChlorineIdealMax:0.0}";
                 }
             }
 

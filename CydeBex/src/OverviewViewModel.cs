@@ -130,7 +130,7 @@ namespace CydeBex
             }
 
             var list = new List<(string name, Color bgColor, AlertType type)> {
-                ("FC", StyleHelper.GetColorForLevelType(PoolMath.ChemicalLevelType.FC), GetAlertLevel(Overview?.FreeChlorine, Pool.SuggestedValues.FreeChlorineMin, Pool.SuggestedValues.FreeChlorineMax, Pool.SuggestedValues.FreeCholorineIdealMin, Pool.SuggestedValues.FreeCholorineIdealMax)),
+                ("FC", StyleHelper.GetColorForLevelType(PoolMath.ChemicalLevelType.FC), GetAlertLevel(Overview?.FreeChlorine, Pool.SuggestedValues.FreeChlorineMin, Pool.SuggestedValues.FreeChlorineMax, Pool.SuggestedValues.FreeChlorineIdealMin, Pool.SuggestedValues.FreeChlorineIdealMax)),
                 ("pH", StyleHelper.GetColorForLevelType(PoolMath.ChemicalLevelType.Ph), GetAlertLevel(Overview?.Ph, Pool.SuggestedValues.PhMin, Pool.SuggestedValues.PhMax, Pool.SuggestedValues.PhIdealMin, Pool.SuggestedValues.PhIdealMax)),
                 ("TA", StyleHelper.GetColorForLevelType(PoolMath.ChemicalLevelType.TA), GetAlertLevel(Overview?.TotalAlkalinity, Pool.SuggestedValues.TotalAlkalinityMin, Pool.SuggestedValues.TotalAlkalinityMax, Pool.SuggestedValues.TotalAlkalinityIdealMin, Pool.SuggestedValues.TotalAlkalinityIdealMax)),
                 ("CYA", StyleHelper.GetColorForLevelType(PoolMath.ChemicalLevelType.CYA), GetAlertLevel(Overview?.Cya, Pool.SuggestedValues.CyaMin, Pool.SuggestedValues.CyaMax, Pool.SuggestedValues.CyaIdealMin, Pool.SuggestedValues.CyaIdealMax)),

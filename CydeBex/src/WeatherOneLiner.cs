@@ -68,7 +68,7 @@ namespace CydeBex {
 					string unit = units == Units.Standard ? "F" : "C";
 					double temperature = Weather.Temperature.Value;
 					if (units == Units.Standard) {
-						temperature = Calculator.CelsiusToFarenheit(temperature);
+						temperature = Calculator.CelsiusToFahrenheit(temperature);
 					}
 					info += temperature.ToString("0") + "°" + unit + bullet;
 				}

@@ -22,11 +22,11 @@ namespace PoolMath.Data
 		/// </summary>
 		public override bool Equals(object obj)
 		{
-			BaseModel tObj = obj as BaseModel;
-			if (tObj == null || string.IsNullOrEmpty(tObj.Id) || string.IsNullOrEmpty(Id))
+			BaseModel other = obj as BaseModel;
+			if (other == null || string.IsNullOrEmpty(other.Id) || string.IsNullOrEmpty(Id))
 				return false;
 
-			return Id.Equals(tObj.Id);
+			return Id.Equals(other.Id);
 		}
 
 		public override int GetHashCode()
@@ -75,22 +75,22 @@ namespace PoolMath.Data
 					return true;
 				}
 
-				object o = pi.GetValue(this);
-				object y = dirtyState[s];
-				if(o == null && y != null || o != null && y == null)
+				object current = pi.GetValue(this);
+				object captured = dirtyState[s];
+				if(current == null && captured != null || current != null && captured == null)
 				{
 					return true;
 				}
-				else if(o != null && y != null) {
+				else if(current != null && captured != null) {
 					// Nullable doubles box as Double, so they also get the 0.01 tolerance check
 					// rather than an exact match.
-					if(o is Double)
+					if(current is Double)
 					{
-						Double z = (Double)o;
-						if(y is Double) 
+						Double currentDouble = (Double)current;
+						if(captured is Double) 
 						{
-							Double x = (Double)y;
-							if (DoubleExtensions.IsNearlyEqual(x, z, 0.01))
+							Double capturedDouble = (Double)captured;
+							if (DoubleExtensions.IsNearlyEqual(capturedDouble, currentDouble, 0.01))
 							{
 								continue;
 							}
@@ -101,16 +101,16 @@ namespace PoolMath.Data
 						}
 					}
 
-					if(o is DateTime)
+					if(current is DateTime)
 					{
-						DateTime q = (DateTime)o;
-						if(y is DateTime)
+						DateTime currentTime = (DateTime)current;
+						if(captured is DateTime)
 						{
-							DateTime w = (DateTime)y;
+							DateTime capturedTime = (DateTime)captured;
 							// Times less than a minute apart count as unchanged: 10:00:00 against
 							// 10:00:59 is not dirty.
-							var q2w = Math.Abs(((q) - w).TotalMinutes);
-							if(q2w < 1) // minute precision
+							var minutesApart = Math.Abs(((currentTime) - capturedTime).TotalMinutes);
+							if(minutesApart < 1) // minute precision
 							{
 								continue;
 							} 
@@ -123,7 +123,7 @@ namespace PoolMath.Data
 
 					// Other values use Equals. A list changed in place is still the same reference
 					// as its snapshot, so it never shows as dirty.
-					if(!y.Equals(o))
+					if(!captured.Equals(current))
 					{
 						return true;
 					}

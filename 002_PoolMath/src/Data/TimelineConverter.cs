@@ -60,7 +60,7 @@ namespace PoolMath.Data
         }
 
         /// <summary>
-        /// Matches only the exact Log type. Populating a subclass at 81 therefore never re-enters
+        /// Matches only the exact Log type. Populating a subclass in ReadJson therefore never re-enters
         /// this converter.
         /// </summary>
         public override bool CanConvert(Type objectType) => objectType == typeof(Log);

@@ -21,11 +21,10 @@ namespace PoolMath.Data
                 throw new Exception("Invalid Token");
             }
 
-            long epochTicks = (long)reader.Value;
+            long epochSeconds = (long)reader.Value;
 
             // Result is always UTC; 86400 reads as 1970-01-02 00:00 UTC.
-            DateTime dt = epochDate + TimeSpan.FromSeconds(epochTicks);
-            return dt;
+            return epochDate + TimeSpan.FromSeconds(epochSeconds);
         }
 
         public override void WriteJson(JsonWriter writer, object value, JsonSerializer serializer)
