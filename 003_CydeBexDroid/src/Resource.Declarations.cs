@@ -2,8 +2,8 @@
 
 namespace CydeBex.Droid
 {
-    // Declarations for the Styleable arrays that Resource.2.Designer.cs assigns, and the drawable
-    // MenuViewCellRendererAndroid uses (Resources/drawable/no_on_click_feedback.xml).
+    // Declarations for the Styleable arrays that Resource.StyleableAndXml.designer.cs assigns,
+    // and the drawable MenuViewCellRendererAndroid uses (Resources/drawable/no_on_click_feedback.xml).
     public partial class Resource
     {
         public partial class Drawable

@@ -39,8 +39,7 @@ namespace CydeBex.Droid.Services
                 // opened as a plain file path.
                 if (uri.Scheme == ContentResolver.SchemeContent)
                 {
-                    var stream = Android.App.Application.Context.ContentResolver.OpenInputStream(uri);
-                    return stream;
+                    return Android.App.Application.Context.ContentResolver.OpenInputStream(uri);
                 }
                 else
                 {
