@@ -1,4 +1,4 @@
-// Stand-in for Android.App as 003_CydeBexDroid uses it: Activity with its lifecycle played
+// Stand-in for Android.App as CydeBexDroid uses it: Activity with its lifecycle played
 // plainly by the stand-in device (StandInDevice starts activities, calls OnCreate/OnResume/
 // OnPause, keeps the back stack), Application with the static Context, the manifest attributes
 // (read by the device to find the launcher activity and the link handlers) and Result.

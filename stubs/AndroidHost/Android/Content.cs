@@ -1,4 +1,4 @@
-// Stand-in for Android.Content as 003_CydeBexDroid uses it: Context (package, cache folder,
+// Stand-in for Android.Content as CydeBexDroid uses it: Context (package, cache folder,
 // system services, starting activities on the stand-in device), Intent with its action, data,
 // clip data, categories and extras, ClipData and ContentResolver.
 using System;

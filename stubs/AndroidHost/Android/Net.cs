@@ -1,4 +1,4 @@
-// Stand-in for Android.Net as 003_CydeBexDroid uses it: Uri (parsed from text), the Wi-Fi
+// Stand-in for Android.Net as CydeBexDroid uses it: Uri (parsed from text), the Wi-Fi
 // multicast lock, and NsdManager's mDNS discovery, which finds the services a launcher or test
 // put on the stand-in network (StandInDevice.AddNetworkService) and reports to the listeners on
 // the main loop.

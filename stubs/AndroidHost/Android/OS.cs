@@ -1,4 +1,4 @@
-// Stand-in for Android.OS as 003_CydeBexDroid uses it: Bundle (saved state; the stand-in device
+// Stand-in for Android.OS as CydeBexDroid uses it: Bundle (saved state; the stand-in device
 // always starts activities afresh, with null) and Build (the device's manufacturer).
 using AndroidHost;
 

@@ -1,4 +1,4 @@
-// Stand-in for Android.Runtime as 003_CydeBexDroid uses it: the attributes it puts on its code,
+// Stand-in for Android.Runtime as CydeBexDroid uses it: the attributes it puts on its code,
 // which only mark it (for the linker and the binding generator), and ResourceIdManager, which
 // its Resource designer files call to renumber resource ids; nothing to do for either here.
 using System;

@@ -1,4 +1,4 @@
-// Stand-in for Android.Util as 003_CydeBexDroid names it: DisplayMetrics (the screen density,
+// Stand-in for Android.Util as CydeBexDroid names it: DisplayMetrics (the screen density,
 // 3 pixels per unit like the stand-in screen) and TypedValue (only named by a using alias in
 // AccentColorService).
 namespace Android.Util

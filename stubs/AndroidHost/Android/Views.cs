@@ -1,4 +1,4 @@
-// Stand-in for Android.Views as 003_CydeBexDroid uses it: View and ViewGroup (the native views
+// Stand-in for Android.Views as CydeBexDroid uses it: View and ViewGroup (the native views
 // behind renderers and effects; never drawn here), Window with its flags and soft input mode,
 // WindowManagerFlags and SoftInput.
 using System;

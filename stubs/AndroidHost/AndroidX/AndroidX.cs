@@ -1,4 +1,4 @@
-// Stand-in for the AndroidX members 003_CydeBexDroid uses: AppCompatActivity (the base of
+// Stand-in for the AndroidX members CydeBexDroid uses: AppCompatActivity (the base of
 // SplashActivity and of Forms' activity), ViewCompat's padding and background helpers, and
 // ContextCompat, whose namespace 003 imports.
 using Android.App;

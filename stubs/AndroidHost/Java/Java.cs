@@ -1,4 +1,4 @@
-// Stand-in for the Java types 003_CydeBexDroid uses: Java.Lang.Object (the base of Android's
+// Stand-in for the Java types CydeBexDroid uses: Java.Lang.Object (the base of Android's
 // classes), Java.IO.File, Java.Util.Date and Java.Net.InetAddress, as plain .NET objects.
 using System;
 
